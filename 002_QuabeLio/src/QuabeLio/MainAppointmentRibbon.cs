@@ -7,7 +7,6 @@ using QuabeLio.Booking;
 using QuabeLio.Calendar;
 using QuabeLio.Localization;
 using QuabeLio.Net;
-using QuabeLio.Runtime;
 using QuabeLio.Services;
 using QuabeLio.UI;
 using WelreDor;

@@ -93,6 +93,20 @@ namespace QuabeLio
             private Image enabledIcon;
             private Image enabledIconMask;
 
+            public MenuItem(CommandBarPopup menu, string id, string caption, Image enabledIcon, Image enabledIconMask)
+            {
+                button = (CommandBarButton) menu.Controls.Add(MsoControlType.msoControlButton, Type.Missing, Type.Missing, Type.Missing, true);
+                button.Caption = caption;
+                button.Tag = id;
+                this.enabledIcon = enabledIcon;
+                this.enabledIconMask = enabledIconMask;
+                if (enabledIcon != null)
+                    button.Picture = ConvertImage.Convert(enabledIcon);
+                if (enabledIconMask != null)
+                    button.Mask = ConvertImage.Convert(enabledIconMask);
+                button.Click += button_Click;
+            }
+
             #region OutlookMenu members overrides
 
             public override event EventHandler Click;

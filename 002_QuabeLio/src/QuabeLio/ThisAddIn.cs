@@ -19,12 +19,10 @@ using Tallerel.Configuration;
 using Tallerel.Diagnostics;
 using Tallerel.Localization;
 using Tallerel.Net.Server;
-using Tallerel.Security;
 
 using QuabeLio.Localization;
 using QuabeLio.Mapi;
 using QuabeLio.Run;
-using QuabeLio.Runtime;
 using QuabeLio.Booking;
 
 using Log = Tallerel.Log;
@@ -120,7 +118,7 @@ namespace QuabeLio
             get { return new Version(System.Windows.Forms.Application.ProductVersion); }
         }
 
-        public ExchangeConnectionMode ExchangeConnectionMode
+        public OlExchangeConnectionMode ExchangeConnectionMode
         {
             get { return Application.Session.ExchangeConnectionMode; }
         }

@@ -207,6 +207,12 @@ namespace QuabeLio
 			: base(item, outlookContext, originalStartDate, masterAppointment)
 		{ }
 
+		public VersionSpecificOutlookAppointmentItem(AppointmentItem item, IOutlookContext outlookContext, bool registerEvents)
+			: base(item, outlookContext, DateTime.MinValue, null)
+		{
+			throw new NotImplementedException();
+		}
+
 		#region Overrides protected overrideable COM event handlers
 
 		/// <summary>

@@ -13,6 +13,7 @@ namespace QuabeLio.Calendar
         private readonly Explorer _explorer;
         private readonly IOutlookContext _outlookContext;
         private readonly bool _ignoreMeetingInvitations;
+        private readonly bool _includeAppointmentCopyMonitoring;
         /// <summary>
         /// Set on every ItemChange before anything else runs, so it records that the event fired
         /// even when the item is then skipped.
@@ -26,11 +27,12 @@ namespace QuabeLio.Calendar
         public event EventHandler<EventArgs<AppointmentEvent>> AppointmentModified;
         public event EventHandler<EventArgs<AppointmentDescriptor>> AppointmentDeleted;
 
-        public CalendarMonitor(IOutlookContext outlookContext, Explorer anExplorer, bool ignoreMeetingInvitations)
+        public CalendarMonitor(IOutlookContext outlookContext, Explorer anExplorer, bool ignoreMeetingInvitations = true, bool includeAppointmentCopyMonitoring = false)
         {
             _outlookContext = outlookContext;
             _explorer = anExplorer;
             _ignoreMeetingInvitations = ignoreMeetingInvitations;
+            _includeAppointmentCopyMonitoring = includeAppointmentCopyMonitoring;
         }
 
         /// <summary>

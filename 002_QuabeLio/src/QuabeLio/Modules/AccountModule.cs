@@ -8,7 +8,6 @@ using Tallerel;
 using Tallerel.Interchange;
 using QuabeLio.Booking;
 using QuabeLio.Net;
-using QuabeLio.Runtime;
 using QuabeLio.UI;
 using QuabeLio.Web;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using Tallerel;
-using Tallerel.Logging.Commons;
 using QuabeLio.Booking;
 using QuabeLio.Localization;
 using QuabeLio.Net;

@@ -1,8 +1,6 @@
-using Tallerel.Logging.Commons;
 using Tallerel.Processing;
 using QuabeLio.Booking;
 using QuabeLio.Calendar;
-using QuabeLio.Contexts;
 using QuabeLio.Descriptors;
 using QuabeLio.Net;
 

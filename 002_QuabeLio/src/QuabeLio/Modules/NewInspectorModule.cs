@@ -1,12 +1,10 @@
 using System;
 using System.Runtime.InteropServices;
-using QuabeLio.Contexts.Resolvers;
 using QuabeLio.Net;
 using Microsoft.Office.Interop.Outlook;
 using Exception = System.Exception;
 using Inspector = Microsoft.Office.Interop.Outlook.Inspector;
 using Tallerel;
-using Tallerel.Logging.Commons;
 
 namespace QuabeLio.Modules
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Windows.Forms;
 using QuabeLio.Booking;
-using QuabeLio.Contexts;
 using QuabeLio.Descriptors;
-using QuabeLio.Descriptors.Resolvers;
 using QuabeLio.Localization;
 using QuabeLio.Net;
 using QuabeLio.UI;
@@ -12,7 +10,6 @@ using System.Linq;
 using Exception = System.Exception;
 using System.Collections.Generic;
 using Tallerel;
-using Tallerel.Logging.Commons;
 
 namespace QuabeLio.Modules
 {

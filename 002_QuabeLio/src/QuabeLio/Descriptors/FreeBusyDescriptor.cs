@@ -1,0 +1,30 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Net;
+using System.Windows.Forms;
+using Microsoft.Office.Interop.Outlook;
+using QuabeLio.Booking;
+using QuabeLio.Descriptors;
+using QuabeLio.Mapi;
+using QuabeLio.Net;
+using QuabeLio.UI;
+using QuabeLio.Web;
+using Tallerel;
+using Tallerel.Interchange;
+using Tallerel.Processing;
+
+namespace QuabeLio.Descriptors
+{
+    public class FreeBusyDescriptor
+    {
+        public static int DefaultBlockSizeInMinutes { get; }
+        public static TimeSpan DefaultFreeBusyRangeDuration { get; }
+        public DateTimeRangeWithZone FreeBusyRange { get; set; }
+        public string FreeBusyString { get; set; }
+        public bool FreeBusyWasLoaded { get; set; }
+        public int MinutesBlock { get; set; }
+    }
+}

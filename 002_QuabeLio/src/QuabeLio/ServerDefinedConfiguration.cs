@@ -1,0 +1,30 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Net;
+using System.Windows.Forms;
+using Microsoft.Office.Interop.Outlook;
+using QuabeLio.Booking;
+using QuabeLio.Descriptors;
+using QuabeLio.Mapi;
+using QuabeLio.Net;
+using QuabeLio.UI;
+using QuabeLio.Web;
+using Tallerel;
+using Tallerel.Interchange;
+using Tallerel.Processing;
+
+namespace QuabeLio
+{
+    public class ServerDefinedConfiguration
+    {
+        public bool CheckOnlyForAddInUpdatesOnce { get; set; }
+        public bool QuickBookingEnabled { get; set; }
+        public bool ResolveFreeBusy { get; set; }
+        public bool ShowOpenInWebMenuItem { get; set; }
+        public bool SuppressItemAddEvent { get; set; }
+        public bool SyncOnlyCalendarEventsGeneratedByProfileUser { get; set; }
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Net;
+using System.Windows.Forms;
+using Microsoft.Office.Interop.Outlook;
+using QuabeLio.Booking;
+using QuabeLio.Descriptors;
+using QuabeLio.Mapi;
+using QuabeLio.Net;
+using QuabeLio.UI;
+using QuabeLio.Web;
+using Tallerel;
+using Tallerel.Interchange;
+using Tallerel.Processing;
+
+namespace Tallerel.Net.Server
+{
+    public class ApiResponse
+    {
+        public string Body { get; set; }
+        public string ContentType { get; set; }
+        public string RedirectLocation { get; set; }
+
+        public static implicit operator ApiResponse(string body) { throw new NotImplementedException(); }
+    }
+}

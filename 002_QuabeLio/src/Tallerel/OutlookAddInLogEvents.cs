@@ -1,0 +1,45 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Net;
+using System.Windows.Forms;
+using Microsoft.Office.Interop.Outlook;
+using QuabeLio.Booking;
+using QuabeLio.Descriptors;
+using QuabeLio.Mapi;
+using QuabeLio.Net;
+using QuabeLio.UI;
+using QuabeLio.Web;
+using Tallerel;
+using Tallerel.Interchange;
+using Tallerel.Processing;
+
+namespace Tallerel
+{
+    public enum OutlookAddInLogEvents
+    {
+        ApplicationStartedInHeadlessMode,
+        AppointmentOwnerRetrieved,
+        CalendarItemAddTriggered,
+        CouldNotSetupFakeHttpServer,
+        DebugModeEnabled,
+        ErrorWhenStoppingAddIn,
+        ExplorerCount,
+        InitializationError,
+        InitializationStarted,
+        ResolvedParticipants,
+        ResolvedParticipantsFailed,
+        ShouldWeLookUpFreeBusy,
+        StartAddIn,
+        StopAddIn,
+        SuppressedItemAdd,
+        TimeZoneChanged,
+        UnableToDetermineDisplayName,
+        UnableToDetermineDistinguishedName,
+        UnableToDetermineSessionEntryId,
+        Vs2010ManifestUriSchemeWasNotUpdated,
+        Vs2010ManifestUriSchemeWasUpdatedInRegistry,
+    }
+}

@@ -1,0 +1,35 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+
+namespace Microsoft.Office.Core
+{
+    public interface _IMsoDispObj
+    {
+    }
+
+    public interface _IMsoOleAccDispObj
+    {
+    }
+
+    public interface CommandBarButton : CommandBarControl
+    {
+        string Caption { get; set; }
+        bool Enabled { get; set; }
+        bool Visible { get; set; }
+        string Tag { get; set; }
+        stdole.IPictureDisp Picture { get; set; }
+        stdole.IPictureDisp Mask { get; set; }
+        event _CommandBarButtonEvents_ClickEventHandler Click;
+    }
+
+    public interface CommandBarControl
+    {
+    }
+
+    public interface CommandBars
+    {
+        CommandBar ActiveMenuBar { get; }
+    }
+}
