@@ -265,7 +265,7 @@ namespace LanmeNex
                 // caller sets values on it.
                 resililencyKey.CreateSubKey(DO_NOT_DISABLE_ADDIN_LIST_KEY);
                 key = resililencyKey.OpenSubKey(DO_NOT_DISABLE_ADDIN_LIST_KEY, true);
-                LogInfo(String.Format("Created {0} for {1}", key, progId));
+                LogInfo(String.Format("Created {0} for {1}", key.Name, progId));
             }
 
             return key;
