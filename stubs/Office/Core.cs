@@ -1,8 +1,4 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-
+// Stands in for the Office core type library (office.dll): the command bar declarations the add-in uses.
 namespace Microsoft.Office.Core
 {
     public interface _IMsoDispObj

@@ -1,12 +1,17 @@
-using Microsoft.Office.Core;
+// Stands in for the Outlook primary interop assembly: the declarations the add-in and its host use.
 using System;
-using System.Runtime.InteropServices;
 using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
+using System.Runtime.InteropServices;
+using Microsoft.Office.Core;
 
 namespace Microsoft.Office.Interop.Outlook
 {
+    public delegate void ItemsEvents_ItemAddEventHandler(object Item);
+    public delegate void ItemsEvents_ItemChangeEventHandler(object Item);
+    public delegate void MAPIFolderEvents_12_BeforeItemMoveEventHandler(object Item, MAPIFolder MoveTo, ref bool Cancel);
+    public delegate void ItemEvents_10_SendEventHandler(ref bool Cancel);
+    public delegate void ItemEvents_10_WriteEventHandler(ref bool Cancel);
+
     public interface _MailItem
     {
         Attachments Attachments { get; }
@@ -15,6 +20,10 @@ namespace Microsoft.Office.Interop.Outlook
         void Send();
         string Subject { get; set; }
         string To { get; set; }
+    }
+
+    public interface MailItem : _MailItem
+    {
     }
 
     public interface Account
@@ -33,24 +42,33 @@ namespace Microsoft.Office.Interop.Outlook
         Explorer ActiveExplorer();
         object CreateItem(OlItemType ItemType);
         Explorers Explorers { get; }
+        Inspectors Inspectors { get; }
         LanguageSettings LanguageSettings { get; }
         NameSpace Session { get; }
     }
 
     public interface AppointmentItem
     {
-        DateTime End { get; }
+        DateTime End { get; set; }
         TimeZone EndTimeZone { get; }
         string EntryID { get; }
+        Inspector GetInspector { get; }
         string GlobalAppointmentID { get; }
+        bool IsRecurring { get; }
+        string Location { get; set; }
         OlMeetingStatus MeetingStatus { get; set; }
         object Parent { get; }
         PropertyAccessor PropertyAccessor { get; }
         Recipients Recipients { get; }
+        bool Saved { get; }
         NameSpace Session { get; }
-        DateTime Start { get; }
+        DateTime Start { get; set; }
         TimeZone StartTimeZone { get; }
         string Subject { get; }
+        event ItemEvents_10_SendEventHandler Send;
+        event ItemEvents_10_WriteEventHandler Write;
+        event ItemEvents_10_CloseEventHandler Close;
+        event ItemEvents_10_PropertyChangeEventHandler PropertyChange;
     }
 
     public interface Attachment
@@ -76,13 +94,17 @@ namespace Microsoft.Office.Interop.Outlook
     {
         void Activate();
         CommandBars CommandBars { get; }
+        MAPIFolder CurrentFolder { get; }
         NameSpace Session { get; }
+        event ExplorerEvents_10_BeforeFolderSwitchEventHandler BeforeFolderSwitch;
+        event ExplorerEvents_10_BeforeItemPasteEventHandler BeforeItemPaste;
     }
 
     public interface Explorers
     {
         int Count { get; }
         Explorer this[object Index] { get; }
+        event ExplorersEvents_NewExplorerEventHandler NewExplorer;
     }
 
     public interface Folders : IEnumerable
@@ -92,16 +114,22 @@ namespace Microsoft.Office.Interop.Outlook
     public interface Inspector
     {
         object CurrentItem { get; }
+        event InspectorEvents_10_ActivateEventHandler Activate;
+        event InspectorEvents_10_DeactivateEventHandler Deactivate;
+        event InspectorEvents_CloseEventHandler Close;
+    }
+
+    public interface Inspectors
+    {
+        event InspectorsEvents_NewInspectorEventHandler NewInspector;
     }
 
     public interface Items : IEnumerable
     {
         object Find(string Filter);
         Items Restrict(string Filter);
-    }
-
-    public interface MailItem : _MailItem
-    {
+        event ItemsEvents_ItemAddEventHandler ItemAdd;
+        event ItemsEvents_ItemChangeEventHandler ItemChange;
     }
 
     public interface MAPIFolder
@@ -113,6 +141,7 @@ namespace Microsoft.Office.Interop.Outlook
         object MAPIOBJECT { get; }
         Store Store { get; }
         string StoreID { get; }
+        event MAPIFolderEvents_12_BeforeItemMoveEventHandler BeforeItemMove;
     }
 
     public interface NameSpace
@@ -129,52 +158,57 @@ namespace Microsoft.Office.Interop.Outlook
 
     public enum OlAttachmentType
     {
-        olByValue,
+        olByValue = 1,
     }
 
     public enum OlBodyFormat
     {
-        olFormatPlain,
+        olFormatPlain = 1,
     }
 
     public enum OlDefaultFolders
     {
-        olFolderCalendar,
-        olFolderContacts,
+        olFolderDeletedItems = 3,
+        olFolderSentMail = 5,
+        olFolderCalendar = 9,
+        olFolderContacts = 10,
     }
 
     public enum OlDisplayType
     {
-        olRemoteUser,
-        olUser,
+        olUser = 0,
+        olRemoteUser = 6,
     }
 
     public enum OlExchangeConnectionMode
     {
-        olCachedDisconnected,
-        olCachedOffline,
-        olDisconnected,
-        olNoExchange,
-        olOffline,
-        olOnline,
+        olNoExchange = 0,
+        olOffline = 100,
+        olCachedOffline = 200,
+        olDisconnected = 300,
+        olCachedDisconnected = 400,
+        olOnline = 800,
     }
 
     public enum OlExchangeStoreType
     {
-        olNotExchange,
+        olPrimaryExchangeMailbox = 0,
+        olNotExchange = 3,
     }
 
     public enum OlItemType
     {
-        olAppointmentItem,
-        olMailItem,
+        olMailItem = 0,
+        olAppointmentItem = 1,
+        olContactItem = 2,
     }
 
     public enum OlMeetingStatus
     {
-        olMeeting,
-        olMeetingReceived,
-        olMeetingReceivedAndCanceled,
+        olNonMeeting = 0,
+        olMeeting = 1,
+        olMeetingReceived = 3,
+        olMeetingReceivedAndCanceled = 7,
     }
 
     public enum OlResponseStatus
@@ -185,7 +219,8 @@ namespace Microsoft.Office.Interop.Outlook
 
     public enum OlTrackingStatus
     {
-        olTrackingNone,
+        olTrackingNone = 0,
+        olTrackingDelivered = 1,
     }
 
     public interface PropertyAccessor
@@ -231,16 +266,22 @@ namespace Microsoft.Office.Interop.Outlook
     {
         string ID { get; }
     }
-}
 
-namespace Microsoft.Office.Interop.Outlook
-{
+    /// <summary>`new Application()` binds to the running Outlook, which the host sets in <see cref="Running"/> at start.</summary>
     public class ApplicationClass : Application
     {
-        public Explorer ActiveExplorer() { throw new NotImplementedException(); }
-        public object CreateItem(OlItemType ItemType) { throw new NotImplementedException(); }
-        public Explorers Explorers { get { throw new NotImplementedException(); } }
-        public LanguageSettings LanguageSettings { get { throw new NotImplementedException(); } }
-        public NameSpace Session { get { throw new NotImplementedException(); } }
+        public static Application Running;
+
+        private static Application App
+        {
+            get { return Running ?? throw new COMException("Outlook is not running", unchecked((int)0x800401E3)); }
+        }
+
+        public Explorer ActiveExplorer() { return App.ActiveExplorer(); }
+        public object CreateItem(OlItemType ItemType) { return App.CreateItem(ItemType); }
+        public Explorers Explorers { get { return App.Explorers; } }
+        public Inspectors Inspectors { get { return App.Inspectors; } }
+        public LanguageSettings LanguageSettings { get { return App.LanguageSettings; } }
+        public NameSpace Session { get { return App.Session; } }
     }
 }

@@ -1,11 +1,8 @@
-using Microsoft.Office.Tools;
-using System.Drawing;
-using Microsoft.Office.Core;
-using Microsoft.Office.Tools.Ribbon;
+// Stands in for the VSTO runtime (Microsoft.Office.Tools.Outlook): the add-in base class and the factory the host hands it.
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.ComponentModel;
+using Microsoft.Office.Tools.Ribbon;
+using Microsoft.VisualStudio.Tools.Applications.Runtime;
 
 namespace Microsoft.Office.Tools.Outlook
 {
@@ -15,9 +12,23 @@ namespace Microsoft.Office.Tools.Outlook
         RibbonFactory GetRibbonFactory();
     }
 
+    public sealed class HostFactory : Factory
+    {
+        private readonly RibbonFactory ribbonFactory = new HostRibbonFactory();
+
+        public CustomTaskPaneCollection CreateCustomTaskPaneCollection(IServiceProvider serviceProvider, object hostItem, string primaryCookie, string identifier, object containerComponent)
+        {
+            return new HostCustomTaskPaneCollection();
+        }
+
+        public RibbonFactory GetRibbonFactory() { return ribbonFactory; }
+    }
+
     public abstract class FormRegionCollectionBase
     {
-        protected FormRegionCollectionBase(IList<IFormRegion> list) { }
+        private readonly IList<IFormRegion> list;
+
+        protected FormRegionCollectionBase(IList<IFormRegion> list) { this.list = list ?? new List<IFormRegion>(); }
     }
 
     public interface ICachedDataHost
@@ -34,21 +45,51 @@ namespace Microsoft.Office.Tools.Outlook
     {
     }
 
-    public abstract class OutlookAddInBase
+    /// <summary>Host items come from the service provider the host passes in (the Outlook Application for "Application").</summary>
+    public abstract class OutlookAddInBase : IEntryPoint
     {
-        protected OutlookAddInBase(Factory factory, IServiceProvider serviceProvider, string primaryCookie, string identifier) { }
-        protected void BeginInit() { throw new NotImplementedException(); }
-        protected ICachedDataHost DataHost { get; }
-        protected void EndInit() { throw new NotImplementedException(); }
-        protected virtual void FinishInitialization() { throw new NotImplementedException(); }
-        internal IList<IFormRegion> GetFormRegions() { throw new NotImplementedException(); }
-        internal object GetFormRegions(object windowContext, Type type) { throw new NotImplementedException(); }
-        protected T GetHostItem<T>(Type type, string primaryCookie) { throw new NotImplementedException(); }
-        protected virtual void Initialize() { throw new NotImplementedException(); }
-        protected virtual void InitializeDataBindings() { throw new NotImplementedException(); }
-        protected virtual void OnShutdown() { throw new NotImplementedException(); }
-        protected virtual void OnStartup() { throw new NotImplementedException(); }
+        private readonly IServiceProvider serviceProvider;
+
+        protected OutlookAddInBase(Factory factory, IServiceProvider serviceProvider, string primaryCookie, string identifier)
+        {
+            this.serviceProvider = serviceProvider;
+        }
+
+        protected ICachedDataHost DataHost { get { return null; } }
+
+        protected void BeginInit() { }
+        protected void EndInit() { }
+
+        protected T GetHostItem<T>(Type type, string primaryCookie)
+        {
+            var item = serviceProvider == null ? null : serviceProvider.GetService(type);
+            if (item == null)
+                throw new InvalidOperationException("The host provides no " + type.Name + " (" + primaryCookie + ")");
+            return (T)item;
+        }
+
+        protected virtual void Initialize() { }
+        protected virtual void InitializeDataBindings() { }
+        protected virtual void FinishInitialization() { OnStartup(); }
+
+        protected virtual void OnStartup()
+        {
+            var handler = Startup;
+            if (handler != null) handler(this, EventArgs.Empty);
+        }
+
+        protected virtual void OnShutdown()
+        {
+            var handler = Shutdown;
+            if (handler != null) handler(this, EventArgs.Empty);
+        }
+
         public event EventHandler Shutdown;
         public event EventHandler Startup;
+
+        void IEntryPoint.Initialize() { Initialize(); }
+        void IEntryPoint.InitializeDataBindings() { InitializeDataBindings(); }
+        void IEntryPoint.FinishInitialization() { FinishInitialization(); }
+        void IEntryPoint.OnShutdown() { OnShutdown(); }
     }
 }

@@ -1,10 +1,5 @@
-using System.Drawing;
-using Microsoft.Office.Core;
-using Microsoft.Office.Tools.Ribbon;
+// Stands in for the VSTO runtime (Microsoft.Office.Tools.Common): the task pane collection the add-in creates.
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
 
 namespace Microsoft.Office.Tools
 {
@@ -12,5 +7,13 @@ namespace Microsoft.Office.Tools
     {
         void BeginInit();
         void EndInit();
+    }
+
+    /// <summary>The add-in shows no task panes; the collection only follows the designer's init calls.</summary>
+    public sealed class HostCustomTaskPaneCollection : CustomTaskPaneCollection
+    {
+        public void BeginInit() { }
+        public void EndInit() { }
+        public void Dispose() { }
     }
 }

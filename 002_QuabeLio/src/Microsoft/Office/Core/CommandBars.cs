@@ -10,7 +10,6 @@ namespace Microsoft.Office.Core
     /// <summary>
     /// The numbers are the values the host uses for control types and must not be renumbered.
     /// </summary>
-    [TypeIdentifier("2df8d04c-5bfa-101b-bde5-00aa0044de52", "Microsoft.Office.Core.MsoControlType")]
     public enum MsoControlType
     {
         msoControlCustom = 0,
@@ -50,7 +49,6 @@ namespace Microsoft.Office.Core
     /// </summary>
     [Guid("000C0306-0000-0000-C000-000000000046")]
     [DefaultMember("Item")]
-    [TypeIdentifier]
     [ComImport]
     public interface CommandBarControls : _IMsoDispObj, IEnumerable
     {
@@ -69,7 +67,6 @@ namespace Microsoft.Office.Core
     }
 
     [Guid("000C0304-0000-0000-C000-000000000046")]
-    [TypeIdentifier]
     [ComImport]
     public interface CommandBar : _IMsoOleAccDispObj
     {
@@ -95,7 +92,6 @@ namespace Microsoft.Office.Core
     /// child items.
     /// </summary>
     [Guid("000C030A-0000-0000-C000-000000000046")]
-    [TypeIdentifier]
     [ComImport]
     public interface CommandBarPopup : CommandBarControl
     {

@@ -8,7 +8,6 @@ namespace Microsoft.Office.Core
     /// <summary>
     /// Selects which language setting the LanguageID indexer returns.
     /// </summary>
-    [TypeIdentifier("2df8d04c-5bfa-101b-bde5-00aa0044de52", "Microsoft.Office.Core.MsoAppLanguageID")]
     public enum MsoAppLanguageID
     {
         msoLanguageIDInstall = 1,
@@ -21,7 +20,6 @@ namespace Microsoft.Office.Core
 
     #region Interfaces
     [Guid("000C0353-0000-0000-C000-000000000046")]
-    [TypeIdentifier]
     [ComImport]
     public interface LanguageSettings : _IMsoDispObj
     {

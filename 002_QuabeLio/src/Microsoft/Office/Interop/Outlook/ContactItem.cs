@@ -12,7 +12,6 @@ namespace Microsoft.Office.Interop.Outlook
     /// Raised when a new explorer window opens; the embedded type identifier must match the host's
     /// for event binding.
     /// </summary>
-    [TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.ExplorersEvents_NewExplorerEventHandler")]
     public delegate void ExplorersEvents_NewExplorerEventHandler([In][MarshalAs(UnmanagedType.Interface)] Explorer Explorer); 
     #endregion
 
@@ -24,7 +23,6 @@ namespace Microsoft.Office.Interop.Outlook
     /// </summary>
     [Guid("0006303C-0000-0000-C000-000000000046")]
     [DefaultMember("Item")]
-    [TypeIdentifier]
     [ComImport]
     public interface Attachments : System.Collections.IEnumerable
     {
@@ -39,7 +37,6 @@ namespace Microsoft.Office.Interop.Outlook
     /// reach the right members.
     /// </summary>
     [Guid("0006304B-0000-0000-C000-000000000046")]
-    [TypeIdentifier]
     [ComImport]
     public interface AddressEntry
     {

@@ -7,12 +7,10 @@ namespace Microsoft.Office.Interop.Outlook
     /// <summary>
     /// Setting Cancel to true keeps the explorer on the current folder.
     /// </summary>
-    [TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.ExplorerEvents_10_BeforeFolderSwitchEventHandler")]
     public delegate void ExplorerEvents_10_BeforeFolderSwitchEventHandler([In][MarshalAs(UnmanagedType.IDispatch)] object NewFolder, [Out, In] ref bool Cancel);
     /// <summary>
     /// Setting Cancel to true blocks pasting the clipboard content into the target folder.
     /// </summary>
-    [TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.ExplorerEvents_10_BeforeItemPasteEventHandler")]
     public delegate void ExplorerEvents_10_BeforeItemPasteEventHandler([In][MarshalAs(UnmanagedType.Struct)] ref object ClipboardContent, [In][MarshalAs(UnmanagedType.Interface)] MAPIFolder Target, [Out, In] ref bool Cancel); 
     #endregion
 

@@ -7,18 +7,15 @@ namespace Microsoft.Office.Interop.Outlook
     /// <summary>
     /// Raised with the name of a changed item property.
     /// </summary>
-    [TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.ItemEvents_10_PropertyChangeEventHandler")]
     public delegate void ItemEvents_10_PropertyChangeEventHandler([In][MarshalAs(UnmanagedType.BStr)] string Name);
     
     /// <summary>
     /// Setting Cancel to true stops the item from opening.
     /// </summary>
-    [TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.ItemEvents_10_OpenEventHandler")]
     public delegate void ItemEvents_10_OpenEventHandler([Out, In] ref bool Cancel);
     /// <summary>
     /// Setting Cancel to true stops the item from closing.
     /// </summary>
-    [TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.ItemEvents_10_CloseEventHandler")]
     public delegate void ItemEvents_10_CloseEventHandler([Out, In] ref bool Cancel); 
     #endregion
 
