@@ -1,23 +1,10 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
 using System.Windows.Forms;
 using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
 
 namespace QuabeLio
 {
+    /// <summary>What the add-in's parts share about the running Outlook: profile, versions, open appointments, shared objects.</summary>
     public interface IOutlookContext
     {
         void AddAppointmentItem(OutlookAppointmentItem appointmentItem);

@@ -1,25 +1,11 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
-
 namespace QuabeLio
 {
+    /// <summary>The Office release the add-in runs in, in release order.</summary>
     public enum OfficeVersion
     {
-        Office_2010,
+        Office_2007 = 12,
+        Office_2010 = 14,
+        Office_2013 = 15,
+        Office_2016 = 16,
     }
 }

@@ -1,26 +1,16 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
 
 namespace QuabeLio
 {
     public class OutlookAddInInfo : IAddInInfo
     {
-        public Version AssemblyVersion { get; }
-        public string UserDistinguishedName { get; }
+        public OutlookAddInInfo(Version assemblyVersion, string userDistinguishedName)
+        {
+            AssemblyVersion = assemblyVersion;
+            UserDistinguishedName = userDistinguishedName;
+        }
+
+        public Version AssemblyVersion { get; private set; }
+        public string UserDistinguishedName { get; private set; }
     }
 }

@@ -1,26 +1,22 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
 using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
 
 namespace QuabeLio
 {
+    /// <summary>A popup menu of the add-in in the Outlook explorer's menu bar.</summary>
     public abstract class OutlookMenu
     {
-        protected OutlookMenu(string id) { }
+        protected OutlookMenu(string id)
+        {
+            Id = id;
+        }
+
+        public string Id { get; private set; }
+
+        public OutlookMenuItem AddItem(string id, string caption, Image enabledIcon = null, Image enabledIconMask = null)
+        {
+            return CreateMenuItem(id, caption, enabledIcon, enabledIconMask);
+        }
+
         protected abstract OutlookMenuItem CreateMenuItem(string id, string caption, Image enabledIcon, Image enabledIconMask);
     }
 }

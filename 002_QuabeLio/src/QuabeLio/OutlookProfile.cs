@@ -1,29 +1,23 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
-
 namespace QuabeLio
 {
+    /// <summary>The Outlook profile's user, as read from the session at start.</summary>
     public class OutlookProfile
     {
-        public OutlookProfile(string displayName, string userDistinguishedName, string userEntryID, string userEmailAddress, bool isExchangeProfile, bool isRunningInNonCachedExchangeMode) { }
-        public string DisplayName { get; }
-        public string UserDistinguishedName { get; }
-        public string UserEmailAddress { get; }
-        public string UserEntryID { get; }
+        public OutlookProfile(string displayName, string userDistinguishedName, string userEntryID, string userEmailAddress, bool isExchangeProfile, bool isRunningInNonCachedExchangeMode)
+        {
+            DisplayName = displayName;
+            UserDistinguishedName = userDistinguishedName;
+            UserEntryID = userEntryID;
+            UserEmailAddress = userEmailAddress;
+            IsExchangeProfile = isExchangeProfile;
+            IsRunningInNonCachedExchangeMode = isRunningInNonCachedExchangeMode;
+        }
+
+        public string DisplayName { get; private set; }
+        public string UserDistinguishedName { get; private set; }
+        public string UserEmailAddress { get; private set; }
+        public string UserEntryID { get; private set; }
+        public bool IsExchangeProfile { get; private set; }
+        public bool IsRunningInNonCachedExchangeMode { get; private set; }
     }
 }

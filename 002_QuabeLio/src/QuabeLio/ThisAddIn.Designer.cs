@@ -20,10 +20,30 @@ namespace QuabeLio
         private FakeHttpServer httpServer;
         private ExecuteOnce initialization;
 
-        internal IList<IFormRegion> GetFormRegions() { throw new NotImplementedException(); }
-        internal object GetFormRegions(object windowContext, Type type) { throw new NotImplementedException(); }
+        /// <summary>The add-in declares no form regions.</summary>
+        internal IList<IFormRegion> GetFormRegions() { return new List<IFormRegion>(); }
 
-        private void ThisAddIn_Startup(object sender, EventArgs e) { throw new NotImplementedException(); }
+        internal object GetFormRegions(object windowContext, Type type) { return Activator.CreateInstance(type, GetFormRegions()); }
+
+        /// <summary>
+        /// Applies the VS2010 manifest fix, then initializes the add-in once: at once when an explorer is open, else
+        /// (Outlook started headless) when the first explorer opens.
+        /// </summary>
+        private void ThisAddIn_Startup(object sender, EventArgs e)
+        {
+            vs2010FixResult = FixVisualStudio2010ToolsForOfficeManifestUriSchemeIssue();
+            initialization = new ExecuteOnce(PerformInitialization);
+            if (IsOutlookInHeadlessMode())
+            {
+                startedInHeadlessMode = true;
+                LogHeadlessMode();
+                Application.Explorers.NewExplorer += initialization_Explorers_NewExplorer;
+            }
+            else
+            {
+                initialization.Execute();
+            }
+        }
 
         private enum Fix { NotApplicable, AlreadyFixed, Fixed, CannotFix }
 

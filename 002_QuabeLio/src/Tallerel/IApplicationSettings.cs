@@ -1,25 +1,12 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
-
 namespace Tallerel
 {
     public interface IApplicationSettings
     {
         string SiteUrl { get; }
+        string ServerUserName { get; }
+        string ServerPassword { get; }
+        string ServerDomain { get; }
+        string GetPasswordForDistinguishedName(string distinguishedName);
+        void SetPasswordForDistinguishedName(string distinguishedName, string password);
     }
 }

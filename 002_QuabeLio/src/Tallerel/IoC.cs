@@ -1,25 +1,37 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
 
 namespace Tallerel
 {
+    /// <summary>
+    /// Registry of the shared services (one instance per type) that the add-in's start creates.
+    /// </summary>
     public static class IoC
     {
-        public static T Resolve<T>() { throw new NotImplementedException(); }
+        private static readonly Dictionary<Type, object> Instances = new Dictionary<Type, object>();
+
+        public static void Register<T>(T instance)
+        {
+            lock (Instances) Instances[typeof(T)] = instance;
+        }
+
+        public static bool TryResolve<T>(out T instance)
+        {
+            object value;
+            lock (Instances)
+            {
+                var found = Instances.TryGetValue(typeof(T), out value);
+                instance = found ? (T)value : default(T);
+                return found;
+            }
+        }
+
+        public static T Resolve<T>()
+        {
+            T instance;
+            if (!TryResolve(out instance))
+                throw new InvalidOperationException("No instance of " + typeof(T).FullName + " is registered");
+            return instance;
+        }
     }
 }

@@ -1,30 +1,62 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
+using System.IO;
 
 namespace Tallerel
 {
+    /// <summary>
+    /// Plain text log, one line per entry (time, level, event, message, data, exception), in
+    /// %APPDATA%\Tallerel\Tallerel.log.dat (the folder the about dialog sends to support).
+    /// </summary>
     public static class Log
     {
-        public static void Error(Enum eventType, string message) { throw new NotImplementedException(); }
-        public static void Error(Enum eventType, string message, Exception exception) { throw new NotImplementedException(); }
-        public static void Error(Enum eventType, string message, object data) { throw new NotImplementedException(); }
-        public static void Error(Enum eventType, string message, object data, Exception exception) { throw new NotImplementedException(); }
-        public static void Info(Enum eventType, string message) { throw new NotImplementedException(); }
-        public static void Info(Enum eventType, string message, object data) { throw new NotImplementedException(); }
+        private static readonly object SyncRoot = new object();
+        private static readonly Type[] EventTypes = { typeof(UncategorizedLogEvents), typeof(OutlookAddInLogEvents), typeof(OutlookServiceLogEvents) };
+
+        public static string FilePath
+        {
+            get { return Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Tallerel"), "Tallerel.log.dat"); }
+        }
+
+        public static void Info(Enum eventType, string message) { Write("INFO", eventType, message, null, null); }
+        public static void Info(Enum eventType, string message, object data) { Write("INFO", eventType, message, data, null); }
+        public static void Warn(Enum eventType, string message) { Write("WARN", eventType, message, null, null); }
+        public static void Warn(Enum eventType, string message, object data) { Write("WARN", eventType, message, data, null); }
+        public static void Warn(Enum eventType, string message, Exception exception) { Write("WARN", eventType, message, null, exception); }
+        public static void Error(Enum eventType, string message) { Write("ERROR", eventType, message, null, null); }
+        public static void Error(Enum eventType, string message, Exception exception) { Write("ERROR", eventType, message, null, exception); }
+        public static void Error(Enum eventType, string message, object data) { Write("ERROR", eventType, message, data, null); }
+        public static void Error(Enum eventType, string message, object data, Exception exception) { Write("ERROR", eventType, message, data, exception); }
+
+        private static void Write(string level, Enum eventType, string message, object data, Exception exception)
+        {
+            var line = string.Format("{0:yyyy-MM-dd HH:mm:ss.fff} {1} {2} {3}{4}{5}", DateTime.Now, level, NameOf(eventType), message,
+                                     data == null ? "" : " " + data, exception == null ? "" : Environment.NewLine + exception);
+            try
+            {
+                lock (SyncRoot)
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+                    File.AppendAllText(FilePath, line + Environment.NewLine);
+                }
+            }
+            catch (IOException)
+            {
+                // logging must never break the add-in
+            }
+            catch (UnauthorizedAccessException)
+            {
+            }
+        }
+
+        private static string NameOf(Enum eventType)
+        {
+            if (!(eventType is LogEventType))
+                return eventType.ToString();
+            var value = Convert.ToInt32(eventType);
+            foreach (var type in EventTypes)
+                if (Enum.IsDefined(type, value))
+                    return Enum.GetName(type, value);
+            return value.ToString();
+        }
     }
 }

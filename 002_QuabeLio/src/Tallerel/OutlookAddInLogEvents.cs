@@ -1,26 +1,8 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
-
 namespace Tallerel
 {
     public enum OutlookAddInLogEvents
     {
-        ApplicationStartedInHeadlessMode,
+        ApplicationStartedInHeadlessMode = 2000,
         AppointmentOwnerRetrieved,
         CalendarItemAddTriggered,
         CouldNotSetupFakeHttpServer,
@@ -41,5 +23,10 @@ namespace Tallerel
         UnableToDetermineSessionEntryId,
         Vs2010ManifestUriSchemeWasNotUpdated,
         Vs2010ManifestUriSchemeWasUpdatedInRegistry,
+        ModuleInitialized,
+        ModuleInitializationFailed,
+        ModulesDisposed,
+        BackgroundTaskFailed,
+        DebugAssertFailed,
     }
 }

@@ -1,29 +1,37 @@
-using System.Text;
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
+using System.Linq;
 using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
+using System.Runtime.InteropServices;
+using System.Text;
 
 namespace Tallerel
 {
     public static class TallerelExtensions
     {
-        public static Cookie Copy(this Cookie cookie) { throw new NotImplementedException(); }
-        public static bool IsComObject(this object value) { throw new NotImplementedException(); }
-        public static string ToAggregatedErrorMessage(this Exception exception) { throw new NotImplementedException(); }
-        public static string ToHex(this string value, Encoding encoding) { throw new NotImplementedException(); }
+        public static Cookie Copy(this Cookie cookie)
+        {
+            return new Cookie(cookie.Name, cookie.Value, cookie.Path, cookie.Domain)
+                { Expires = cookie.Expires, HttpOnly = cookie.HttpOnly, Secure = cookie.Secure };
+        }
+
+        public static bool IsComObject(this object value)
+        {
+            return value != null && Marshal.IsComObject(value);
+        }
+
+        /// <summary>The messages of the exception and of all its inner exceptions, outermost first.</summary>
+        public static string ToAggregatedErrorMessage(this Exception exception)
+        {
+            var messages = new StringBuilder();
+            for (var e = exception; e != null; e = e.InnerException)
+                messages.Append(messages.Length == 0 ? "" : " ---> ").Append(e.Message);
+            return messages.ToString();
+        }
+
+        /// <summary>The bytes of the string in the given encoding as upper-case hex, e.g. "/o" gives "2F6F".</summary>
+        public static string ToHex(this string value, Encoding encoding)
+        {
+            return string.Concat(encoding.GetBytes(value).Select(b => b.ToString("X2")));
+        }
     }
 }

@@ -1,33 +1,16 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
-
 namespace QuabeLio.Booking
 {
+    /// <summary>Keys of the localized messages (see Localization/Localizer.resx).</summary>
     public static class Messages
     {
-        public static string CouldNotConnectToServer { get; }
-        public static string ErrorInitializeAddin { get; }
-        public static string NewVersionAvailable { get; }
-        public static string NoVersionAvailable { get; }
-        public static string SynchronizationWarningMessage { get; }
-        public static string Synchronizing { get; }
-        public static string SyncStatusEnd { get; }
-        public static string SyncStatusStart { get; }
-        public static string UnableToOpenDefaultBrowser { get; }
+        public static string CouldNotConnectToServer { get { return "CouldNotConnectToServer"; } }
+        public static string ErrorInitializeAddin { get { return "ErrorInitializeAddin"; } }
+        public static string NewVersionAvailable { get { return "NewVersionAvailable"; } }
+        public static string NoVersionAvailable { get { return "NoVersionAvailable"; } }
+        public static string SynchronizationWarningMessage { get { return "SynchronizationWarningMessage"; } }
+        public static string Synchronizing { get { return "Synchronizing"; } }
+        public static string SyncStatusEnd { get { return "SyncStatusEnd"; } }
+        public static string SyncStatusStart { get { return "SyncStatusStart"; } }
+        public static string UnableToOpenDefaultBrowser { get { return "UnableToOpenDefaultBrowser"; } }
     }
 }

@@ -1,26 +1,20 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
 using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
 
 namespace QuabeLio.Booking
 {
+    /// <summary>Tells the user something in a message box.</summary>
     public static class Notifier
     {
-        public static void Error(string message) { throw new NotImplementedException(); }
-        public static void Information(string message) { throw new NotImplementedException(); }
+        private const string Caption = "Tallerel Booking";
+
+        public static void Error(string message)
+        {
+            MessageBox.Show(message, Caption, MessageBoxButtons.OK, MessageBoxIcon.Error);
+        }
+
+        public static void Information(string message)
+        {
+            MessageBox.Show(message, Caption, MessageBoxButtons.OK, MessageBoxIcon.Information);
+        }
     }
 }

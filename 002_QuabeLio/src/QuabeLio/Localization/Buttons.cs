@@ -1,26 +1,9 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
-
 namespace QuabeLio.Localization
 {
+    /// <summary>Keys of the localized button captions (see Localizer.resx).</summary>
     public static class Buttons
     {
-        public static string ConnectingToTallerelBooking { get; }
-        public static string ConnectToTallerelBooking { get; }
+        public static string ConnectingToTallerelBooking { get { return "ConnectingToTallerelBooking"; } }
+        public static string ConnectToTallerelBooking { get { return "ConnectToTallerelBooking"; } }
     }
 }

@@ -1,28 +1,11 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
-
 namespace QuabeLio.Localization
 {
+    /// <summary>Keys of the localized labels (see Localizer.resx).</summary>
     public static class Labels
     {
-        public static string Analyzed { get; }
-        public static string ProcessingHeader { get; }
-        public static string RoomsAndResources { get; }
-        public static string Synchronization { get; }
+        public static string Analyzed { get { return "Analyzed"; } }
+        public static string ProcessingHeader { get { return "ProcessingHeader"; } }
+        public static string RoomsAndResources { get { return "RoomsAndResources"; } }
+        public static string Synchronization { get { return "Synchronization"; } }
     }
 }

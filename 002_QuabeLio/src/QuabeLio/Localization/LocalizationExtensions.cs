@@ -1,25 +1,12 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
-
 namespace QuabeLio.Localization
 {
     public static class LocalizationExtensions
     {
-        public static string Localize(this string key, params object[] args) { throw new NotImplementedException(); }
+        /// <summary>The text for the key, formatted with the arguments when there are any.</summary>
+        public static string Localize(this string key, params object[] args)
+        {
+            var text = Localizer.Localize(key);
+            return args.Length == 0 ? text : string.Format(text, args);
+        }
     }
 }

@@ -1,25 +1,16 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
+using System.Resources;
 
 namespace QuabeLio.Localization
 {
+    /// <summary>Texts by key from the add-in's one (English) string resource, Localizer.resx.</summary>
     public static class Localizer
     {
-        public static string Localize(string key) { throw new NotImplementedException(); }
+        private static readonly ResourceManager Resources = new ResourceManager(typeof(Localizer));
+
+        /// <summary>The text for the key; the key itself when the resource has none.</summary>
+        public static string Localize(string key)
+        {
+            return Resources.GetString(key) ?? key;
+        }
     }
 }

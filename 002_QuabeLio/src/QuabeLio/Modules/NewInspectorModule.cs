@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using QuabeLio.Booking;
 using QuabeLio.Net;
 using Microsoft.Office.Interop.Outlook;
 using Exception = System.Exception;
@@ -21,6 +22,12 @@ namespace QuabeLio.Modules
             get { return true; }
         }
 
+        protected override InitializationResult DoInitialization()
+        {
+            AddIn.Application.Inspectors.NewInspector += Inspectors_NewInspector;
+            return InitializationResult.OK;
+        }
+
         private void Inspectors_NewInspector(Inspector Inspector)
         {
             try
@@ -34,11 +41,11 @@ namespace QuabeLio.Modules
                 }
                 else if (item is MailItem)
                 {
-                    Marshal.ReleaseComObject(item as MailItem);
+                    if (item.IsComObject()) Marshal.ReleaseComObject(item as MailItem);
                 }
                 else
                 {
-                    Marshal.ReleaseComObject(item);
+                    if (item.IsComObject()) Marshal.ReleaseComObject(item);
                 }
             }
             catch (Exception e)

@@ -1,25 +1,13 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
 
 namespace QuabeLio.Net
 {
+    /// <summary>Modules are initialized in ascending order; a module without the attribute has order 0.</summary>
+    [AttributeUsage(AttributeTargets.Class)]
     public sealed class InitializationOrderAttribute : Attribute
     {
-        public InitializationOrderAttribute(int order) { }
+        public InitializationOrderAttribute(int order) { Order = order; }
+
+        public int Order { get; private set; }
     }
 }

@@ -1,40 +1,63 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
 using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
 using QuabeLio.Web;
 using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
 
 namespace QuabeLio.Net
 {
-    public abstract class TallerelAddInModule<TAddIn>
+    /// <summary>
+    /// A part of the add-in that AddInRunner creates (with the constructor arguments it asks for), attaches to the
+    /// add-in, its menu and the connection, initializes in InitializationOrder and tells of connectivity changes.
+    /// </summary>
+    public abstract class TallerelAddInModule<TAddIn> : IDisposable
     {
-        protected TallerelAddInModule(ITallerelHttpSession session) { }
-        protected TAddIn AddIn { get; }
-        protected IApplicationSettings ApplicationSettings { get; }
-        protected IConnectivity Connectivity { get; }
-        protected IOutlookContext Context { get; }
-        public virtual void Dispose() { throw new NotImplementedException(); }
-        protected virtual InitializationResult DoInitialization() { throw new NotImplementedException(); }
-        protected ITallerelHttpSession HttpSession { get; }
-        public virtual bool IntializeOnMainThread { get; }
-        protected bool IsAddInSuspended { get; }
-        protected bool IsModuleDisabled { get; }
-        protected AddInMenu Menu { get; }
-        protected virtual void OnAddInSuspended(AddInSuspension suspension) { throw new NotImplementedException(); }
-        protected virtual void OnConnectivityChanged() { throw new NotImplementedException(); }
-        protected virtual void OnModuleSuspended() { throw new NotImplementedException(); }
-        protected void ShowScenario(BrowserScenario scenario) { throw new NotImplementedException(); }
+        protected TallerelAddInModule(ITallerelHttpSession session)
+        {
+            HttpSession = session;
+        }
+
+        protected TAddIn AddIn { get; private set; }
+        protected IApplicationSettings ApplicationSettings { get; private set; }
+        protected IConnectivity Connectivity { get; private set; }
+        protected IOutlookContext Context { get; private set; }
+        protected ITallerelHttpSession HttpSession { get; private set; }
+        protected AddInMenu Menu { get; private set; }
+
+        public virtual bool IntializeOnMainThread { get { return false; } }
+
+        protected bool IsAddInSuspended { get { return Connectivity.Token.GetAddInSuspension() != null; } }
+        protected bool IsModuleDisabled { get { return Connectivity.Token.IsModuleDisabled(GetType().Name); } }
+
+        internal void Attach(TAddIn addIn, IOutlookContext context, IConnectivity connectivity, IApplicationSettings settings, AddInMenu menu)
+        {
+            AddIn = addIn;
+            Context = context;
+            Connectivity = connectivity;
+            ApplicationSettings = settings;
+            Menu = menu;
+        }
+
+        internal InitializationResult Initialize()
+        {
+            return DoInitialization();
+        }
+
+        /// <summary>Relays a connectivity change: OnConnectivityChanged, then OnAddInSuspended when suspended, then OnModuleSuspended when this module is disabled.</summary>
+        internal void NotifyConnectivityChanged()
+        {
+            OnConnectivityChanged();
+            var suspension = Connectivity.Token.GetAddInSuspension();
+            if (suspension != null)
+                OnAddInSuspended(suspension);
+            if (IsModuleDisabled)
+                OnModuleSuspended();
+        }
+
+        public virtual void Dispose() { }
+        protected virtual InitializationResult DoInitialization() { return InitializationResult.OK; }
+        protected virtual void OnAddInSuspended(AddInSuspension suspension) { }
+        protected virtual void OnConnectivityChanged() { }
+        protected virtual void OnModuleSuspended() { }
+        protected void ShowScenario(BrowserScenario scenario) { BrowserDialog.Show(scenario); }
     }
 }

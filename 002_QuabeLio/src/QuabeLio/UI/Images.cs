@@ -1,29 +1,34 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
 using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
+using System.IO;
 
 namespace QuabeLio.UI
 {
+    /// <summary>Blank placeholder pictures, drawn in code.</summary>
     public static class Images
     {
-        public static Image AddBookingsImage { get; }
-        public static Image AddBookingsRibbonImage { get; }
-        public static Image AlertRibbonImage { get; }
-        public static Image EditBookingsRibbonImage { get; }
-        public static Icon TallerelIcon { get; }
+        public static Image AddBookingsImage { get { return new Bitmap(16, 16); } }
+        public static Image AddBookingsRibbonImage { get { return new Bitmap(32, 32); } }
+        public static Image AlertRibbonImage { get { return new Bitmap(32, 32); } }
+        public static Image EditBookingsRibbonImage { get { return new Bitmap(32, 32); } }
+
+        /// <summary>A transparent 16x16 icon (an .ico image of one 32-bit bitmap built in memory).</summary>
+        public static Icon TallerelIcon
+        {
+            get
+            {
+                const int size = 16, pixelBytes = size * size * 4, maskBytes = size * 4;
+                var stream = new MemoryStream();
+                var writer = new BinaryWriter(stream);
+                writer.Write((short)0); writer.Write((short)1); writer.Write((short)1);                   // icon directory, one image
+                writer.Write((byte)size); writer.Write((byte)size); writer.Write((short)0);               // width, height, colours
+                writer.Write((short)1); writer.Write((short)32); writer.Write(40 + pixelBytes + maskBytes); writer.Write(22);
+                writer.Write(40); writer.Write(size); writer.Write(size * 2); writer.Write((short)1);     // BITMAPINFOHEADER
+                writer.Write((short)32); writer.Write(0); writer.Write(pixelBytes + maskBytes);
+                writer.Write(0); writer.Write(0); writer.Write(0); writer.Write(0);
+                writer.Write(new byte[pixelBytes + maskBytes]);
+                stream.Position = 0;
+                return new Icon(stream);
+            }
+        }
     }
 }

@@ -1,25 +1,18 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
+using System.Configuration;
+using System.Globalization;
 
 namespace Tallerel.Configuration
 {
     public static class AppConfiguration
     {
-        public static T GetSetting<T>(string key, T defaultValue) { throw new NotImplementedException(); }
+        /// <summary>The appSetting converted to T, or the default when the configuration does not set it.</summary>
+        public static T GetSetting<T>(string key, T defaultValue)
+        {
+            var value = ConfigurationManager.AppSettings[key];
+            if (string.IsNullOrEmpty(value))
+                return defaultValue;
+            return (T)TypeDescriptor.GetConverter(typeof(T)).ConvertFromString(null, CultureInfo.InvariantCulture, value);
+        }
     }
 }

@@ -1,25 +1,19 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
+using System.Security.Principal;
 
 namespace Tallerel.Diagnostics
 {
     public static class ProcessInfo
     {
-        public static bool IsElevated { get; }
+        /// <summary>Whether the process runs with administrator rights (root where there is no Windows security).</summary>
+        public static bool IsElevated
+        {
+            get
+            {
+                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                    return Environment.UserName == "root";
+                return new WindowsPrincipal(WindowsIdentity.GetCurrent()).IsInRole(WindowsBuiltInRole.Administrator);
+            }
+        }
     }
 }

@@ -1,25 +1,24 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
+using System.Threading;
 
 namespace Tallerel.Threading
 {
     public static class SafeThreadPool
     {
-        public static void Execute(Action action) { throw new NotImplementedException(); }
+        /// <summary>Runs the action on a pool thread; an exception it throws is logged instead of ending the process.</summary>
+        public static void Execute(Action action)
+        {
+            ThreadPool.QueueUserWorkItem(state =>
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception e)
+                {
+                    Log.Error(OutlookAddInLogEvents.BackgroundTaskFailed, "A background task failed", e);
+                }
+            });
+        }
     }
 }
