@@ -1,31 +1,19 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
 using Tallerel.Interchange;
-using Tallerel.Processing;
 
 namespace QuabeLio.Net
 {
     public interface IConnectivity
     {
+        /// <summary>Raised after every Connect() and Authenticate(), whether it succeeded or not.</summary>
+        event EventHandler ConnectivityChanged;
         void Authenticate();
         AuthenticationMode AuthenticationMode { get; }
         bool Connect();
         bool IsAuthenticated { get; }
         bool IsConnected { get; }
         string OutlookAuthCookieName { get; }
+        ServerDefinedConfiguration ServerDefinedConfiguration { get; }
         IConnectivityToken Token { get; }
         string WebAuthCookieName { get; }
     }

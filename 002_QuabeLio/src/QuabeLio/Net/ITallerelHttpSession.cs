@@ -1,26 +1,25 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
 using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
 using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
 using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
 
 namespace QuabeLio.Net
 {
+    /// <summary>
+    /// Requests to the booking server; paths are relative to SiteUrl (e.g. "Booking.NET/OutlookService.mvc/Connect").
+    /// A failed request throws WebException.
+    /// </summary>
     public interface ITallerelHttpSession
     {
         CookieCollection Cookies { get; }
+        IApplicationSettings Settings { get; }
+        Uri SiteUri { get; }
+        string Get(string path);
+        string Post(string path, object jsonBody);
+        string PostForm(string path, IDictionary<string, string> form);
+        T PostJson<T>(string path, object jsonBody);
+        byte[] Download(string url);
         void Synchronize(CalendarSyncRequest request);
     }
 }

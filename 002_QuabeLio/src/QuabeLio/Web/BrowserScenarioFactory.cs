@@ -1,26 +1,21 @@
-using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
 using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
 
 namespace QuabeLio.Web
 {
     public static class BrowserScenarioFactory
     {
-        public static BrowserScenario CreateUserScenario(ITallerelHttpSession session, string name, string email) { throw new NotImplementedException(); }
-        public static BrowserScenario SettingsBrowserScenario(ITallerelHttpSession session) { throw new NotImplementedException(); }
+        public static BrowserScenario CreateUserScenario(ITallerelHttpSession session, string name, string email)
+        {
+            return new BrowserScenario(session, "Booking.NET/Account.mvc/Create", new Dictionary<string, string>
+            {
+                { "name", name }, { "email", email }, { "distinguishedName", OutlookContext.Current.CurrentProfile.UserDistinguishedName }
+            });
+        }
+
+        public static BrowserScenario SettingsBrowserScenario(ITallerelHttpSession session)
+        {
+            return new BrowserScenario(session, "Booking.NET/Account.mvc/Settings");
+        }
     }
 }

@@ -1,26 +1,24 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace Tallerel.Cryptography
 {
+    /// <summary>
+    /// Protects stored secrets for the current user (DPAPI on Windows; Mono keeps the user's key pair under ~/.config/.mono).
+    /// </summary>
     public static class TallerelEncryption
     {
-        public static string Decrypt(string value) { throw new NotImplementedException(); }
-        public static string Encrypt(string value) { throw new NotImplementedException(); }
+        static readonly byte[] Entropy = Encoding.UTF8.GetBytes("Tallerel.QuabeLio.Settings");
+
+        public static string Encrypt(string value)
+        {
+            return Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(value), Entropy, DataProtectionScope.CurrentUser));
+        }
+
+        public static string Decrypt(string value)
+        {
+            return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(value), Entropy, DataProtectionScope.CurrentUser));
+        }
     }
 }
