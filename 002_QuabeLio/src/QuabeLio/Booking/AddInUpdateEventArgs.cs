@@ -1,26 +1,15 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
 
 namespace QuabeLio.Booking
 {
     public class AddInUpdateEventArgs : EventArgs
     {
+        public const int NoUpdateAvailable = 0;
+        public const int UpdateAvailable = 1;
+        public const int CheckFailed = 2;
+
+        public AddInUpdateEventArgs(int status) { Status = status; }
+
         public int Status { get; }
-        public const int UpdateAvailable = 0;
     }
 }

@@ -1,23 +1,8 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
-
 namespace Tallerel.Net.Server
 {
+    /// <summary>
+    /// A request the <see cref="FakeHttpServer"/> expects (method, path and, when given, body) and its answer.
+    /// </summary>
     public class ApiExpectation
     {
         public string Method { get; set; }

@@ -1,21 +1,3 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
-
 namespace Tallerel.Net.Server
 {
     public class ApiResponse
@@ -24,6 +6,9 @@ namespace Tallerel.Net.Server
         public string ContentType { get; set; }
         public string RedirectLocation { get; set; }
 
-        public static implicit operator ApiResponse(string body) { throw new NotImplementedException(); }
+        public static implicit operator ApiResponse(string body)
+        {
+            return new ApiResponse { Body = body };
+        }
     }
 }
