@@ -1,26 +1,11 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
 
 namespace QuabeLio
 {
+    /// <summary>A handler sets Cancel to keep the item open.</summary>
     public class CancelableAppointmentItemEventArgs : AppointmentItemEventArgs
     {
         public CancelableAppointmentItemEventArgs(Guid applicationGuid) : base(applicationGuid) { }
-        public bool Cancel { get; }
+        public bool Cancel { get; set; }
     }
 }

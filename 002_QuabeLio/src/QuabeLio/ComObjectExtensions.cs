@@ -1,25 +1,17 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
+using System.Runtime.InteropServices;
 using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
 
 namespace QuabeLio
 {
     public static class ComObjectExtensions
     {
-        public static int GetReferenceCount(this object comObject) { throw new NotImplementedException(); }
+        /// <summary>The native reference count of a COM object (0 for a managed object).</summary>
+        public static int GetReferenceCount(this object comObject)
+        {
+            if (!comObject.IsComObject())
+                return 0;
+            // GetIUnknownForObject adds a reference; Release takes it away and returns the count left.
+            return Marshal.Release(Marshal.GetIUnknownForObject(comObject));
+        }
     }
 }

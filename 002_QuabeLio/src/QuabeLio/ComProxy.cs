@@ -1,32 +1,36 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
+using System.Runtime.InteropServices;
 using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
 
 namespace QuabeLio
 {
     public static class ComProxy
     {
-        public static ComProxy<T> For<T>(object comObject) { throw new NotImplementedException(); }
+        /// <summary>Wraps an object as T (null when it is not a T) and releases it on Dispose when it is a COM object.</summary>
+        public static ComProxy<T> For<T>(object comObject) where T : class
+        {
+            return new ComProxy<T>(comObject);
+        }
     }
 
-    public class ComProxy<T> : IDisposable
+    public class ComProxy<T> : IDisposable where T : class
     {
-        public void Dispose() { throw new NotImplementedException(); }
-        public bool IsNull { get; }
-        public T Proxy { get; }
+        private object _comObject;
+
+        public ComProxy(object comObject)
+        {
+            _comObject = comObject;
+            Proxy = comObject as T;
+        }
+
+        public bool IsNull { get { return Proxy == null; } }
+        public T Proxy { get; private set; }
+
+        public void Dispose()
+        {
+            if (_comObject.IsComObject())
+                Marshal.ReleaseComObject(_comObject);
+            _comObject = Proxy = null;
+        }
     }
 }

@@ -1,25 +1,14 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
 using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
 
 namespace QuabeLio
 {
     public static class ExchangeConnectionModeExtensions
     {
-        public static bool IsCachedMode(this OlExchangeConnectionMode mode) { throw new NotImplementedException(); }
+        public static bool IsCachedMode(this OlExchangeConnectionMode mode)
+        {
+            // 500, 600 and 700 are olCachedConnectedHeaders, -Drizzle and -Full.
+            return mode == OlExchangeConnectionMode.olCachedOffline || mode == OlExchangeConnectionMode.olCachedDisconnected
+                || (int)mode >= 500 && (int)mode <= 700;
+        }
     }
 }

@@ -1,29 +1,17 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
-
 namespace QuabeLio
 {
+    /// <summary>The values of OlMeetingStatus, each also under the add-in's own name.</summary>
     public enum MeetingStatus
     {
-        Appointment,
-        Meeting,
-        olMeetingReceived,
-        olMeetingReceivedAndCanceled,
-        olNonMeeting,
+        olNonMeeting = 0,
+        Appointment = olNonMeeting,
+        olMeeting = 1,
+        Meeting = olMeeting,
+        olMeetingReceived = 3,
+        MeetingReceived = olMeetingReceived,
+        olMeetingCanceled = 5,
+        MeetingCanceled = olMeetingCanceled,
+        olMeetingReceivedAndCanceled = 7,
+        MeetingReceivedAndCanceled = olMeetingReceivedAndCanceled,
     }
 }

@@ -31,7 +31,7 @@ namespace QuabeLio
             finally
             {
                 // The session COM reference is released even when the lookup throws.
-                if (session != null) Marshal.ReleaseComObject(session);
+                if (session.IsComObject()) Marshal.ReleaseComObject(session);
             }
         }
 

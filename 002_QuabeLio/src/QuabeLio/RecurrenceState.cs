@@ -1,27 +1,15 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
-
 namespace QuabeLio
 {
+    /// <summary>The values of OlRecurrenceState, each also under the add-in's own name.</summary>
     public enum RecurrenceState
     {
-        Exception,
-        Occurrence,
-        olApptMaster,
+        olApptNotRecurring = 0,
+        NotRecurring = olApptNotRecurring,
+        olApptMaster = 1,
+        Master = olApptMaster,
+        olApptOccurrence = 2,
+        Occurrence = olApptOccurrence,
+        olApptException = 3,
+        Exception = olApptException,
     }
 }

@@ -92,7 +92,7 @@ namespace QuabeLio
 			{
 				// The organizer is released here because the descriptor cached above is separate
 				// from the COM object.
-				if (organizer != null) { Marshal.ReleaseComObject(organizer); }
+				if (organizer.IsComObject()) { Marshal.ReleaseComObject(organizer); }
 			}
 			if (descriptor != null) { return descriptor.Clone(); }
 			Log.Info((LogEventType)UncategorizedLogEvents.Uncategorized_481, "Was unable to create descriptor for the appointment organizer. Will return descriptor for owner instead.");
@@ -210,7 +210,15 @@ namespace QuabeLio
 		public VersionSpecificOutlookAppointmentItem(AppointmentItem item, IOutlookContext outlookContext, bool registerEvents)
 			: base(item, outlookContext, DateTime.MinValue, null)
 		{
-			throw new NotImplementedException();
+			if (!registerEvents) { return; }
+			item.Send += Item_Send;
+			item.Write += Item_Write;
+			item.Close += Item_Close;
+			item.PropertyChange += Item_PropertyChange;
+			_inspector = item.GetInspector;
+			_inspector.Activate += Inspector_Event_Activate;
+			_inspector.Deactivate += Inspector_Event_Deactivate;
+			_inspector.Close += Inspector_Event_Close;
 		}
 
 		#region Overrides protected overrideable COM event handlers
@@ -328,7 +336,7 @@ namespace QuabeLio
 			finally
 			{
 				// The TimeZone COM object is released even when the ID lookup throws.
-				Marshal.ReleaseComObject(tz);
+				if (tz.IsComObject()) { Marshal.ReleaseComObject(tz); }
 			}
 		}
 
@@ -342,7 +350,7 @@ namespace QuabeLio
 			}
 			finally
 			{
-				Marshal.ReleaseComObject(tz);
+				if (tz.IsComObject()) { Marshal.ReleaseComObject(tz); }
 			}
 		}
 
@@ -383,7 +391,7 @@ namespace QuabeLio
 			}
 			finally
 			{
-				if (calendarFolder != null) { Marshal.ReleaseComObject(calendarFolder); }
+				if (calendarFolder.IsComObject()) { Marshal.ReleaseComObject(calendarFolder); }
 			}
 		}
 
@@ -397,7 +405,7 @@ namespace QuabeLio
 			}
 			finally
 			{
-				if (calendarFolder != null) { Marshal.ReleaseComObject(calendarFolder); }
+				if (calendarFolder.IsComObject()) { Marshal.ReleaseComObject(calendarFolder); }
 			}
 		}
 
@@ -437,7 +445,7 @@ namespace QuabeLio
 			{
 				// The accessor is released on every path, including when GetProperty or the
 				// conversion throws.
-				Marshal.ReleaseComObject(propertyAccessor);
+				if (propertyAccessor.IsComObject()) { Marshal.ReleaseComObject(propertyAccessor); }
 			}
 		}
 
@@ -463,7 +471,7 @@ namespace QuabeLio
 
 		protected virtual int ReleaseComObject(object comObject)
 		{
-			return Marshal.ReleaseComObject(comObject);
+			return comObject.IsComObject() ? Marshal.ReleaseComObject(comObject) : 0;
 		}
 
 		#endregion

@@ -1,27 +1,27 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
 
 namespace Tallerel
 {
     public class DateTimeRange
     {
-        public DateTimeRange(DateTime start, DateTime end) { }
-        public DateTime Start { get; }
-        public string ToTimeString() { throw new NotImplementedException(); }
+        public DateTimeRange(DateTime start, DateTime end)
+        {
+            Start = start;
+            End = end;
+        }
+
+        public DateTime Start { get; private set; }
+        public DateTime End { get; private set; }
+
+        /// <summary>E.g. "10:00 - 11:30".</summary>
+        public string ToTimeString()
+        {
+            return string.Format("{0:t} - {1:t}", Start, End);
+        }
+
+        public override string ToString()
+        {
+            return string.Format("{0:d} {1}", Start, ToTimeString());
+        }
     }
 }

@@ -1,26 +1,18 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
 
 namespace Tallerel
 {
-    public class DateTimeRangeWithZone
+    /// <summary>A range with the ids of the time zones of its start and end (the end's defaults to the start's).</summary>
+    public class DateTimeRangeWithZone : DateTimeRange
     {
-        public DateTimeRangeWithZone(DateTime start, DateTime end, TimeZoneInfo timeZone) { }
-        public DateTime Start { get; }
+        public DateTimeRangeWithZone(DateTime start, DateTime end, TimeZoneInfo timeZone, TimeZoneInfo endTimeZone = null)
+            : base(start, end)
+        {
+            StartTimeZone = timeZone == null ? null : timeZone.Id;
+            EndTimeZone = endTimeZone == null ? StartTimeZone : endTimeZone.Id;
+        }
+
+        public string StartTimeZone { get; private set; }
+        public string EndTimeZone { get; private set; }
     }
 }

@@ -1,26 +1,15 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
 
 namespace Tallerel
 {
     public static class TimeZoneInfoHelper
     {
-        public static TimeZoneInfo FindSystemTimeZoneById(string id) { throw new NotImplementedException(); }
-        public static TimeZoneInfo Local { get; }
+        /// <summary>The local zone's own id is answered with the local zone, which the system list may not hold under that id.</summary>
+        public static TimeZoneInfo FindSystemTimeZoneById(string id)
+        {
+            return id == Local.Id ? Local : TimeZoneInfo.FindSystemTimeZoneById(id);
+        }
+
+        public static TimeZoneInfo Local { get { return TimeZoneInfo.Local; } }
     }
 }

@@ -1,29 +1,50 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
+using System.Linq;
+using System.Text;
 
 namespace Tallerel
 {
+    /// <summary>Legacy Exchange distinguished names ("/o=.../cn=alias") and the entry ids that carry them.</summary>
     public static class Utils
     {
-        public static int AssumedPreambleLength { get; }
-        public static string ConvertLegacyExchangeDistinguishedNameToEntryID(string distinguishedName) { throw new NotImplementedException(); }
-        public static bool IsLegacyExchangeDistinguishedName(string distinguishedName) { throw new NotImplementedException(); }
-        public static string ParseLegacyExchangeDistinguishedNameFromStoreEntryId(string storeEntryId) { throw new NotImplementedException(); }
+        // An Exchange address-book entry id: flags, the EMS address-book provider uid, version and type, then the DN and a 0 byte.
+        private const string DefaultUserEntryIDPreamble = "00000000DCA740C8C042101AB4B908002B2FE1820100000000000000";
+
+        static Utils()
+        {
+            UserEntryIDPreamble = DefaultUserEntryIDPreamble;
+        }
+
+        public static int AssumedPreambleLength { get { return DefaultUserEntryIDPreamble.Length; } }
+
         public static string UserEntryIDPreamble { get; set; }
+
+        public static bool IsLegacyExchangeDistinguishedName(string distinguishedName)
+        {
+            return distinguishedName != null && distinguishedName.StartsWith("/o=", StringComparison.OrdinalIgnoreCase);
+        }
+
+        public static string ConvertLegacyExchangeDistinguishedNameToEntryID(string distinguishedName)
+        {
+            return UserEntryIDPreamble + distinguishedName.ToHex(Encoding.ASCII) + "00";
+        }
+
+        /// <summary>
+        /// The DN that an Exchange store entry id ends with, from the id as hex or as decoded text
+        /// (a DN itself gives itself); null when there is none.
+        /// </summary>
+        public static string ParseLegacyExchangeDistinguishedNameFromStoreEntryId(string storeEntryId)
+        {
+            if (string.IsNullOrEmpty(storeEntryId))
+                return null;
+            var text = storeEntryId;
+            if (text.Length % 2 == 0 && text.All(Uri.IsHexDigit))
+                text = new string(Enumerable.Range(0, text.Length / 2).Select(i => (char)Convert.ToByte(text.Substring(i * 2, 2), 16)).ToArray());
+            var start = text.IndexOf("/o=", StringComparison.OrdinalIgnoreCase);
+            if (start < 0)
+                return null;
+            var end = text.IndexOf('\0', start);
+            return end < 0 ? text.Substring(start) : text.Substring(start, end - start);
+        }
     }
 }

@@ -1,25 +1,15 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
 using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
 
 namespace QuabeLio.Booking
 {
+    /// <summary>An appointment pasted as a copy of Original.</summary>
     public class CopyCalendarEvent : CalendarEvent
     {
+        public CopyCalendarEvent()
+        {
+            EventType = EventType.Copy;
+        }
+
         public AppointmentDescriptor Original { get; set; }
     }
 }

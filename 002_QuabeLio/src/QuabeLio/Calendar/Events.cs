@@ -4,6 +4,7 @@ using System.Linq;
 using Microsoft.Office.Interop.Outlook;
 using QuabeLio.Booking;
 using QuabeLio.Descriptors;
+using Tallerel;
 using Exception = System.Exception;
 
 namespace QuabeLio.Calendar
@@ -67,10 +68,10 @@ namespace QuabeLio.Calendar
                     _ignoredFolders.Add(folder.FolderPath);
                     Tallerel.Log.Info(Tallerel.UncategorizedLogEvents.Uncategorized_465, $"Skipped monitoring of {folder.FolderPath} as it's not an Exchange calendar");
                 }
-                if(store != null)
+                if(store.IsComObject())
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(store);
             }
-            if(mustReleaseFolder)
+            if(mustReleaseFolder && folder.IsComObject())
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(folder);
         }
 
@@ -89,7 +90,8 @@ namespace QuabeLio.Calendar
             try
             {
                 // Target is not used, so it is released at once.
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(Target);
+                if(Target.IsComObject())
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(Target);
                 using(var selectionProxy = ComProxy.For<Selection>(ClipboardContent))
                 {
                     var selection = selectionProxy.Proxy;
@@ -276,7 +278,7 @@ namespace QuabeLio.Calendar
                         if(appointmentProxy.Proxy != null && (!_ignoreMeetingInvitations || !appointmentProxy.Proxy.IsMeetingInvitation()))
                             OnItemDeleted(GetDescriptorFor(appointmentProxy.Proxy), "Calendar_BeforeItemMove");
                     }
-                    else
+                    else if(aMoveToFolder.IsComObject())
                         System.Runtime.InteropServices.Marshal.ReleaseComObject(aMoveToFolder);
                 }
             }

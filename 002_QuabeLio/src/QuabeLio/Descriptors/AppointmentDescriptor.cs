@@ -1,28 +1,24 @@
-using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
+using Newtonsoft.Json;
 using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
 
 namespace QuabeLio.Descriptors
 {
+    /// <summary>What the booking server is told about an appointment (the JSON of calendar events and synchronisation).</summary>
     public class AppointmentDescriptor
     {
-        public AppointmentId Id { get; }
-        public bool IsMeetingInvitation { get; }
-        public DateTimeRange Period { get; }
-        public string Subject { get; }
+        public string GlobalAppointmentId { get; set; }
+        public string EntryId { get; set; }
+        public string Subject { get; set; }
+        public string Location { get; set; }
+        public DateTimeRangeWithZone Period { get; set; }
+        public MeetingStatus MeetingStatus { get; set; }
+        public bool IsMeetingInvitation { get; set; }
+        public ParticipantDescriptor Owner { get; set; }
+        public ParticipantDescriptor Organizer { get; set; }
+        public IList<ParticipantDescriptor> Participants { get; set; }
+
+        [JsonIgnore]
+        public AppointmentId Id { get { return new AppointmentId { GlobalAppointmentId = GlobalAppointmentId }; } }
     }
 }

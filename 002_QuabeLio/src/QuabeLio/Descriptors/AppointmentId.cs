@@ -1,25 +1,34 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
-
 namespace QuabeLio.Descriptors
 {
+    /// <summary>Identifies an appointment by its GlobalAppointmentID; two ids are equal when those are.</summary>
     public class AppointmentId
     {
         public string GlobalAppointmentId { get; set; }
+
+        public override bool Equals(object obj)
+        {
+            var other = obj as AppointmentId;
+            return other != null && other.GlobalAppointmentId == GlobalAppointmentId;
+        }
+
+        public override int GetHashCode()
+        {
+            return GlobalAppointmentId == null ? 0 : GlobalAppointmentId.GetHashCode();
+        }
+
+        public static bool operator ==(AppointmentId a, AppointmentId b)
+        {
+            return ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b);
+        }
+
+        public static bool operator !=(AppointmentId a, AppointmentId b)
+        {
+            return !(a == b);
+        }
+
+        public override string ToString()
+        {
+            return GlobalAppointmentId;
+        }
     }
 }

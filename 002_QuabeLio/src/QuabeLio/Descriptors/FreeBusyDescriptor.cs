@@ -1,27 +1,13 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
 using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
 
 namespace QuabeLio.Descriptors
 {
+    /// <summary>A participant's free/busy string: one character per MinutesBlock minutes from FreeBusyRange.Start.</summary>
     public class FreeBusyDescriptor
     {
-        public static int DefaultBlockSizeInMinutes { get; }
-        public static TimeSpan DefaultFreeBusyRangeDuration { get; }
+        public static int DefaultBlockSizeInMinutes { get { return 30; } }
+        public static TimeSpan DefaultFreeBusyRangeDuration { get { return TimeSpan.FromDays(30); } }
         public DateTimeRangeWithZone FreeBusyRange { get; set; }
         public string FreeBusyString { get; set; }
         public bool FreeBusyWasLoaded { get; set; }

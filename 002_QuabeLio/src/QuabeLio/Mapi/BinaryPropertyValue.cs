@@ -1,26 +1,17 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
+using System.Text;
 
 namespace QuabeLio.Mapi
 {
     public class BinaryPropertyValue
     {
-        public BinaryPropertyValue(byte[] value) { }
-        public string DecodedString { get; }
+        public BinaryPropertyValue(byte[] value)
+        {
+            Value = value;
+        }
+
+        public byte[] Value { get; private set; }
+
+        /// <summary>The bytes read as ASCII text (0 bytes kept), e.g. to find the DN inside a store entry id.</summary>
+        public string DecodedString { get { return Value == null ? null : Encoding.ASCII.GetString(Value); } }
     }
 }

@@ -1,25 +1,14 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
-
 namespace QuabeLio.Mapi
 {
     public static class PropTag
     {
-        public static BinaryPropTag PR_STORE_ENTRYID { get; }
+        public static readonly BinaryPropTag PR_STORE_ENTRYID = new BinaryPropTag(0x0FFB0102);
+        /// <summary>The access the current user has to an item (MAPI_ACCESS_MODIFY = 1, ...).</summary>
+        public static readonly SPropValuePropTag<int> PR_ACCESS = new SPropValuePropTag<int>(0x0FF40003);
+
+        internal static string SchemaOf(uint tag)
+        {
+            return "http://schemas.microsoft.com/mapi/proptag/0x" + tag.ToString("X8");
+        }
     }
 }

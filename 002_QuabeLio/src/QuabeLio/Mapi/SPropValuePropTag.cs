@@ -1,25 +1,14 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
-
 namespace QuabeLio.Mapi
 {
+    /// <summary>A MAPI property tag whose value is read as a T.</summary>
     public class SPropValuePropTag<T>
     {
-        public string Schema { get; }
+        public SPropValuePropTag(uint tag)
+        {
+            Tag = tag;
+        }
+
+        public uint Tag { get; private set; }
+        public string Schema { get { return PropTag.SchemaOf(Tag); } }
     }
 }
