@@ -1,25 +1,14 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
-
 namespace QuabeLio
 {
+    /// <summary>The appointment of the window the ribbon belongs to.</summary>
     public interface IAppointmentContext
     {
         OutlookAppointmentItem Appointment { get; }
+    }
+
+    public class AppointmentContext : IAppointmentContext
+    {
+        public AppointmentContext(OutlookAppointmentItem appointment) { Appointment = appointment; }
+        public OutlookAppointmentItem Appointment { get; private set; }
     }
 }

@@ -136,11 +136,11 @@ namespace QuabeLio
 							object currentItem = inspector.CurrentItem;
 							if(currentItem != null)
 							{
-								try { System.Runtime.InteropServices.Marshal.FinalReleaseComObject(currentItem); }
+								try { if (currentItem.IsComObject()) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(currentItem); }
 								catch(Exception ex) { Log.Error(UncategorizedLogEvents.Uncategorized_615, "Error releasing AppointmentItem (COMObject): ", ex); }
 							}
 
-							try { System.Runtime.InteropServices.Marshal.FinalReleaseComObject(inspector); }
+							try { if (inspector.IsComObject()) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(inspector); }
 							catch(Exception ex) { Log.Error(UncategorizedLogEvents.Uncategorized_616, "Error releasing Inspector (COMObject): ", ex); }
 
 							currentItem = null;

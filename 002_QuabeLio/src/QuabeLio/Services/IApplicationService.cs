@@ -1,24 +1,17 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
 using Tallerel.Interchange;
-using Tallerel.Processing;
 
 namespace QuabeLio.Services
 {
+    /// <summary>The booking server's meeting and resource queries, and whether they can be made (connected and authenticated).</summary>
     public interface IApplicationService
     {
+        bool IsAvailable { get; }
+        event EventHandler AvailabilityChanged;
+        int GetMeetingIdByAppointmentId(string appointmentId);
+        MeetingDescription GetMeetingInfoByAppointmentId(string appointmentId);
+        IList<ResourceDescription> GetResourceList(DateTime start, DateTime end);
+        IList<ResourceDescription> GetOtherResourceList(DateTime start, DateTime end);
     }
 }

@@ -1,26 +1,22 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
 using Tallerel.Interchange;
-using Tallerel.Processing;
 
 namespace QuabeLio.Services
 {
+    /// <summary>Fills the quick-booking menus and reports the resource chosen from them.</summary>
     public interface IQuickBookingRenderer
     {
+        /// <summary>Whether the quick-booking menus are shown at all.</summary>
+        bool ShowsMenus { get; }
+        event EventHandler<ResourceChosenEventArgs> ResourceChosen;
         void RenderOther(IList<ResourceDescription> resources, IOutlookPopupMenu menu);
         void RenderRooms(IList<ResourceDescription> resources, IOutlookPopupMenu menu);
+    }
+
+    public class ResourceChosenEventArgs : EventArgs
+    {
+        public ResourceChosenEventArgs(ResourceDescription resource) { Resource = resource; }
+        public ResourceDescription Resource { get; private set; }
     }
 }

@@ -1,26 +1,15 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
 using Tallerel.Interchange;
-using Tallerel.Processing;
 
 namespace QuabeLio.Services
 {
+    /// <summary>Used when the server has quick booking switched off: the menus stay hidden and empty.</summary>
     public class NullQuickBookingRenderer : IQuickBookingRenderer
     {
-        public void RenderOther(IList<ResourceDescription> resources, IOutlookPopupMenu menu) { throw new NotImplementedException(); }
-        public void RenderRooms(IList<ResourceDescription> resources, IOutlookPopupMenu menu) { throw new NotImplementedException(); }
+        public bool ShowsMenus { get { return false; } }
+        public event EventHandler<ResourceChosenEventArgs> ResourceChosen { add { } remove { } }
+        public void RenderOther(IList<ResourceDescription> resources, IOutlookPopupMenu menu) { }
+        public void RenderRooms(IList<ResourceDescription> resources, IOutlookPopupMenu menu) { }
     }
 }

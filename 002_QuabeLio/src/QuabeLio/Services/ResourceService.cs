@@ -1,26 +1,28 @@
-using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
+using System.Linq;
 using Tallerel.Interchange;
-using Tallerel.Processing;
 
 namespace QuabeLio.Services
 {
+    /// <summary>The server's rooms (IsRoom) and other resources with their availability for the appointment's current period.</summary>
     public class ResourceService
     {
-        public ResourceService(IApplicationService applicationService, OutlookAppointmentItem appointmentItem) { }
-        public IList<ResourceDescription> LoadResources() { throw new NotImplementedException(); }
+        readonly IApplicationService _applicationService;
+        readonly OutlookAppointmentItem _appointmentItem;
+
+        public ResourceService(IApplicationService applicationService, OutlookAppointmentItem appointmentItem)
+        {
+            _applicationService = applicationService;
+            _appointmentItem = appointmentItem;
+        }
+
+        public IList<ResourceDescription> LoadResources()
+        {
+            var start = _appointmentItem.Start;
+            var end = _appointmentItem.End;
+            var rooms = _applicationService.GetResourceList(start, end);
+            foreach (var room in rooms) room.IsRoom = true;
+            return rooms.Concat(_applicationService.GetOtherResourceList(start, end)).ToList();
+        }
     }
 }

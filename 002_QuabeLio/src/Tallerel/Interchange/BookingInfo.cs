@@ -1,25 +1,12 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
-
 namespace Tallerel.Interchange
 {
+    /// <summary>One booking of a meeting, as the booking server describes it.</summary>
     public class BookingInfo
     {
-        public ResourceDescription Resource { get; }
+        public int Id { get; set; }
+        public string Name { get; set; }
+        public int Quantity { get; set; }
+        public string BookingPeriod { get; set; }
+        public ResourceDescription Resource { get; set; }
     }
 }

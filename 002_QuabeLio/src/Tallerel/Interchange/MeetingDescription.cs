@@ -1,25 +1,21 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-using System.Net;
-using System.Windows.Forms;
-using Microsoft.Office.Interop.Outlook;
-using QuabeLio.Booking;
-using QuabeLio.Descriptors;
-using QuabeLio.Mapi;
-using QuabeLio.Net;
-using QuabeLio.UI;
-using QuabeLio.Web;
-using Tallerel;
-using Tallerel.Interchange;
-using Tallerel.Processing;
 
 namespace Tallerel.Interchange
 {
+    /// <summary>A meeting on the booking server with its bookings (GetMeetingInfoByAppointmentId and a workflow's CompletionData).</summary>
     public class MeetingDescription
     {
-        public IList<BookingInfo> BookingInfo { get; }
+        public string Location { get; set; }
+        public string OutlookEntryId { get; set; }
+        public Period MeetingPeriod { get; set; }
+        public IList<BookingInfo> BookingInfo { get; set; } = new List<BookingInfo>();
+
+        public class Period
+        {
+            public DateTime Start { get; set; }
+            public DateTime End { get; set; }
+            public string TimeZone { get; set; }
+        }
     }
 }

@@ -1,0 +1,12 @@
+namespace QuabeLio.Services
+{
+    /// <summary>Log events of the appointment ribbon.</summary>
+    public enum RibbonLogEvents
+    {
+        MenuNotFilled,
+        ScenarioNotDetermined,
+        MeetingNotChecked,
+        BookingFailed,
+        AppointmentNotProcessed,
+    }
+}
