@@ -17,13 +17,15 @@ namespace OutlookStandIn
     public static class Program
     {
         private const string Help = "commands: menu | click <caption or tag> | new|receive|import <subject>|<yyyy-MM-dd HH:mm>|<end>|<location> | change <n> <field>=<value> | delete <n> | copy <n> | paste"
-            + " | calendar | folder <path> | open <n> | ribbon | press <label> | menuopen <menu> | choose <menu>|<item> | invite <name> | save | send | close | sent | open-explorer | dialogs | dismiss [button] | quit";
+            + " | calendar | folder <path> | open <n> | ribbon | press <label> | menuopen <menu> | choose <menu>|<item> | invite <name> | save | send | close | sent | open-explorer | dialogs | dismiss [button] | type <text> | quit";
 
         private static OutlookApp app;
         private static IEntryPoint addIn;
         private static Control ui;
         private static Sel clipboard;
         private static WaitHandle pending;
+        private static bool quitting;
+        private static readonly HashSet<Form> announced = new HashSet<Form>();
 
         public static OutlookApp App { get { return app; } }
 
@@ -46,6 +48,9 @@ namespace OutlookStandIn
             Open(Path.Combine(dir, "mailbox.txt"));
             ui = new Control();
             ui.CreateControl();
+            var watch = new System.Windows.Forms.Timer { Interval = 200 };
+            watch.Tick += delegate { Announce(); if (quitting) ExitThread(); };
+            watch.Start();
             var headless = args.Contains("--headless");
             new Thread(() => Read(headless)) { IsBackground = true }.Start();
             System.Windows.Forms.Application.Run();
@@ -53,7 +58,7 @@ namespace OutlookStandIn
             Environment.Exit(0);
         }
 
-        /// <summary>Commands run on the UI thread; while a dialog the add-in shows is open, only dialogs/dismiss are taken.</summary>
+        /// <summary>Commands run on the UI thread; while a dialog a command opened is open, only dialogs/dismiss/type are taken.</summary>
         private static void Read(bool headless)
         {
             Run(() => Start(headless));
@@ -66,10 +71,12 @@ namespace OutlookStandIn
                 if (line == "quit") break;
                 if (line == "dialogs") ListDialogs();
                 else if (line == "dismiss" || line.StartsWith("dismiss ")) Dismiss(line.Substring(7).Trim());
-                else if (pending != null) Say("a dialog is open; use dialogs / dismiss [button]");
+                else if (line.StartsWith("type ")) Enter(line.Substring(5));
+                else if (pending != null) Say("a dialog is open; use dialogs / dismiss [button] / type <text>");
                 else Run(() => Execute(line));
             }
-            for (var n = 0; pending != null && n < 10; n++) Dismiss("");
+            // Outlook closing closes the add-in's open dialogs, whether or not a command opened them.
+            for (var n = 0; Dialogs(false).Length > 0 && n < 10; n++) Dismiss(null);
             Run(Quit);
         }
 
@@ -105,29 +112,55 @@ namespace OutlookStandIn
 
         private static IEnumerable<Control> All(Control c) { return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x))); }
 
+        private static bool Secret(Control c) { var t = c as TextBox; return t != null && (t.UseSystemPasswordChar || t.PasswordChar != '\0'); }
+
+        /// <summary>A dialog's message, labels and text boxes (password boxes masked), then its buttons.</summary>
+        private static string Content(Form f)
+        {
+            var message = f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)?.GetValue(f) as string;
+            var texts = All(f).Where(c => c is Label || c is TextBoxBase).Select(c => Secret(c) ? new string('*', c.Text.Length) : c.Text);
+            return string.Join(" / ", new[] { message }.Concat(texts).Where(t => !string.IsNullOrEmpty(t)))
+                + "  buttons: " + string.Join(", ", All(f).OfType<Button>().Where(b => b.Visible).Select(b => b.Text.Replace("&", "")));
+        }
+
         private static void ListDialogs()
+        {
+            ui.Invoke((MethodInvoker)(() => { foreach (var f in Dialogs(false)) Say("dialog \"" + f.Text + "\": " + Content(f)); }));
+        }
+
+        /// <summary>Runs on the UI thread's timer (it ticks in dialogs' loops too): prints each dialog once as it appears.</summary>
+        private static void Announce()
+        {
+            var open = Dialogs(false);
+            announced.RemoveWhere(f => !open.Contains(f));
+            foreach (var f in open.Where(announced.Add)) Say("dialog opened: " + f.Text + ": " + Content(f));
+        }
+
+        private static Form Top() { return Dialogs().LastOrDefault() ?? Dialogs(false).LastOrDefault(); }
+
+        /// <summary>Types into the topmost dialog's focused (else first) text box.</summary>
+        private static void Enter(string text)
         {
             ui.Invoke((MethodInvoker)(() =>
             {
-                foreach (var f in Dialogs(false))
-                {
-                    var message = f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)?.GetValue(f) as string;
-                    var texts = All(f).Where(c => c is Label || c is TextBoxBase).Select(c => c.Text);
-                    Say("dialog \"" + f.Text + "\": " + string.Join(" / ", new[] { message }.Concat(texts).Where(t => !string.IsNullOrEmpty(t)))
-                        + "  buttons: " + string.Join(", ", All(f).OfType<Button>().Where(b => b.Visible).Select(b => b.Text.Replace("&", ""))));
-                }
+                var f = Top();
+                var box = f == null ? null : All(f).OfType<TextBoxBase>().Where(t => t.Visible && t.Enabled && !t.ReadOnly).OrderBy(t => !t.Focused).FirstOrDefault();
+                if (box == null) { Say(f == null ? "no dialog is open" : "dialog \"" + f.Text + "\" has no text box"); return; }
+                box.Text = text;
+                Say("dialog \"" + f.Text + "\": typed " + (Secret(box) ? new string('*', text.Length) : text));
             }));
         }
 
+        /// <summary>Presses the named button, or with "" the accept (else cancel) button; null closes the dialog.</summary>
         private static void Dismiss(string button)
         {
             ui.Invoke((MethodInvoker)(() =>
             {
-                var f = Dialogs().LastOrDefault() ?? Dialogs(false).LastOrDefault();
+                var f = Top();
                 if (f == null) { Say("no dialog is open"); return; }
-                var b = All(f).OfType<Button>().FirstOrDefault(x => x.Visible && x.Text.Replace("&", "").Equals(button, StringComparison.OrdinalIgnoreCase))
+                var b = button == null ? null : All(f).OfType<Button>().FirstOrDefault(x => x.Visible && x.Text.Replace("&", "").Equals(button, StringComparison.OrdinalIgnoreCase))
                         ?? (button.Length == 0 ? f.AcceptButton as Button ?? f.CancelButton as Button : null);
-                if (b == null && button.Length > 0) { Say("no button " + button); return; }
+                if (b == null && !string.IsNullOrEmpty(button)) { Say("no button " + button); return; }
                 Say("dialog \"" + f.Text + "\": " + (b == null ? "closed" : "pressed " + b.Text.Replace("&", "")));
                 if (b != null) b.PerformClick(); else f.Close();
             }));
@@ -176,7 +209,14 @@ namespace OutlookStandIn
         private static void Quit()
         {
             try { Shutdown(); }
-            finally { System.Windows.Forms.Application.ExitThread(); }
+            finally { ExitThread(); }
+        }
+
+        /// <summary>Ends Application.Run; while the loop of a just closed dialog (which would take the quit message) has not unwound, the timer tries again.</summary>
+        private static void ExitThread()
+        {
+            quitting = new System.Diagnostics.StackTrace().GetFrames().Count(f => f.GetMethod()?.Name == "RunLoop") > 1;
+            if (!quitting) System.Windows.Forms.Application.ExitThread();
         }
 
         public static void Execute(string line)
