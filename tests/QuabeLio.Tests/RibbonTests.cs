@@ -128,12 +128,15 @@ namespace QuabeLio.Tests
         public void MessageButtonBringsTheAppointmentIntoLine()
         {
             Server();
-            var output = Outlook(New("Team"), "open 1", "choose Book Room|Saturn", "close", "change 1 location=Hall", "open 1", "ribbon", "press Important message", "ribbon", "calendar");
+            var output = Outlook(New("Team"), "open 1", "choose Book Room|Saturn", "save", "close", "change 1 location=Hall", "open 1", "ribbon", "press Important message", "save", "ribbon", "calendar");
 
             var ribbons = output.Split(new[] { "> ribbon" }, StringSplitOptions.None);
             Assert.Contains("button Important message [messageButton] visible, enabled", ribbons[1]);
             Assert.Contains("button Important message [messageButton] hidden", ribbons[2]);
             Assert.Contains("#1 Team | " + day + " 10:00 - 11:00 | Saturn, Kobenhavn | Saturn\n", output);
+            // a save in the window reaches the server though the calendar view's change to Hall did not pass the window
+            var events = JObject.Parse(new WebClient().DownloadString(site + "Booking.NET/Debug/State"))["Events"];
+            Assert.Equal("Saturn, Kobenhavn", (string)events.Last["Request"]["Appointment"]["Location"]);
         }
 
         [Fact]

@@ -55,6 +55,9 @@ namespace QuabeLio.Services
             _appointmentItem.AddedToCalendar += Appointment_Saved;
             _appointmentItem.ChangedInCalendar += Appointment_Saved;
             _appointmentItem.Closed += Appointment_Closed;
+            // the cache starts from the appointment as opened: changes made outside this window did not pass it
+            try { _descriptorCache.Replace(_appointmentItem.ToFullDescriptor()); }
+            catch (Exception ex) { Log.Error(RibbonLogEvents.AppointmentNotProcessed, "The opened appointment could not be described", ex); }
             Refresh();
         }
 
