@@ -221,6 +221,22 @@ namespace QuabeLio
 			_inspector.Close += Inspector_Event_Close;
 		}
 
+		/// <summary>Unhooks what the three-argument constructor hooked, so a reopened item is not handled twice.</summary>
+		public override void Dispose()
+		{
+			if (_inspector != null)
+			{
+				Item.Send -= Item_Send;
+				Item.Write -= Item_Write;
+				Item.Close -= Item_Close;
+				Item.PropertyChange -= Item_PropertyChange;
+				_inspector.Activate -= Inspector_Event_Activate;
+				_inspector.Deactivate -= Inspector_Event_Deactivate;
+				_inspector.Close -= Inspector_Event_Close;
+			}
+			base.Dispose();
+		}
+
 		#region Overrides protected overrideable COM event handlers
 
 		/// <summary>
