@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.IO;
+using System.Linq;
 
 namespace Tallerel
 {
@@ -30,7 +32,7 @@ namespace Tallerel
         private static void Write(string level, Enum eventType, string message, object data, Exception exception)
         {
             var line = string.Format("{0:yyyy-MM-dd HH:mm:ss.fff} {1} {2} {3}{4}{5}", DateTime.Now, level, NameOf(eventType), message,
-                                     data == null ? "" : " " + data, exception == null ? "" : Environment.NewLine + exception);
+                                     data == null ? "" : " " + Describe(data), exception == null ? "" : Environment.NewLine + exception);
             try
             {
                 lock (SyncRoot)
@@ -46,6 +48,20 @@ namespace Tallerel
             catch (UnauthorizedAccessException)
             {
             }
+        }
+
+        /// <summary>An anonymous data object as "{ Name = value, ... }", with collections listed by their items.</summary>
+        private static string Describe(object data)
+        {
+            if (!data.GetType().Name.Contains("AnonymousType"))
+                return Convert.ToString(data);
+            return "{ " + string.Join(", ", data.GetType().GetProperties().Select(p => p.Name + " = " + ValueOf(p.GetValue(data, null)))) + " }";
+        }
+
+        private static string ValueOf(object value)
+        {
+            var items = value as IEnumerable;
+            return items == null || value is string ? Convert.ToString(value) : "[" + string.Join(", ", items.Cast<object>()) + "]";
         }
 
         private static string NameOf(Enum eventType)
