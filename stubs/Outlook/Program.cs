@@ -151,7 +151,7 @@ namespace OutlookStandIn
             }));
         }
 
-        /// <summary>Presses the named button, or with "" the accept (else cancel) button; null closes the dialog.</summary>
+        /// <summary>Presses the named button, or with "" the focused (else accept, else cancel) button; null closes the dialog.</summary>
         private static void Dismiss(string button)
         {
             ui.Invoke((MethodInvoker)(() =>
@@ -159,7 +159,7 @@ namespace OutlookStandIn
                 var f = Top();
                 if (f == null) { Say("no dialog is open"); return; }
                 var b = button == null ? null : All(f).OfType<Button>().FirstOrDefault(x => x.Visible && x.Text.Replace("&", "").Equals(button, StringComparison.OrdinalIgnoreCase))
-                        ?? (button.Length == 0 ? f.AcceptButton as Button ?? f.CancelButton as Button : null);
+                        ?? (button.Length == 0 ? f.ActiveControl as Button ?? f.AcceptButton as Button ?? f.CancelButton as Button : null);
                 if (b == null && !string.IsNullOrEmpty(button)) { Say("no button " + button); return; }
                 Say("dialog \"" + f.Text + "\": " + (b == null ? "closed" : "pressed " + b.Text.Replace("&", "")));
                 if (b != null) b.PerformClick(); else f.Close();
@@ -316,7 +316,7 @@ namespace OutlookStandIn
             var field = pair[0].Trim().ToLowerInvariant();
             var value = pair[1].Trim();
             if (field == "subject") a.Subject = value;
-            else if (field == "start") a.Start = Time(value);
+            else if (field == "start") { var length = a.End - a.Start; a.Start = Time(value); a.End = a.Start + length; } // Outlook keeps the duration
             else if (field == "end") a.End = Time(value);
             else if (field == "location") a.Location = value;
             else if (field == "body") a.Body = value;
