@@ -60,6 +60,7 @@ namespace QuabeLio.Tests
             info.EnvironmentVariables["HOME"] = home;
             info.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(home, "config");
             info.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(home, "registry");
+            info.EnvironmentVariables["MONO_IOMAP"] = "all"; // the add-in's Windows paths, as the README starts Outlook
             outlook = Process.Start(info);
             outlook.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
             outlook.BeginOutputReadLine();

@@ -68,7 +68,7 @@ namespace QuabeLio.Modules
 
 		private void SendLogFiles()
 		{
-			var logfilesFolder = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Tallerel");
+			var logfilesFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\Tallerel";
 			SendLogFilesToSupport(logfilesFolder);
 		}
 
