@@ -1,9 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -19,7 +17,6 @@ namespace QuabeLio.Tests
         private readonly StringBuilder output = new StringBuilder();
         private Process server, outlook;
 
-        private static string Bin(string name) { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name); }
         private string Folder { get { return Path.Combine(home, "config", "Tallerel"); } }
         private string Output { get { lock (output) return output.ToString(); } }
         private string Log { get { var f = Path.Combine(Folder, "Tallerel.log.dat"); return File.Exists(f) ? File.ReadAllText(f) : ""; } }
@@ -32,29 +29,13 @@ namespace QuabeLio.Tests
             if (Directory.Exists(home)) Directory.Delete(home, true);
         }
 
-        private static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            var port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
         /// <summary>Starts the server stand-in (options; null: none), then the Outlook stand-in (port 2135 in DebugMode).</summary>
         private void Start(string serverOptions, bool debugMode = false)
         {
-            var app = Directory.CreateDirectory(Path.Combine(home, "app")).FullName;
-            foreach (var file in Directory.GetFiles(Bin(""))) File.Copy(file, Path.Combine(app, Path.GetFileName(file)));
-            var port = debugMode ? 2135 : FreePort();
-            File.WriteAllText(Path.Combine(app, "WelreDor.dll.config"), File.ReadAllText(Bin("WelreDor.dll.config"))
-                .Replace(":2135/", ":" + port + "/").Replace("value=\"false\"", "value=\"" + debugMode.ToString().ToLower() + "\""));
+            var port = debugMode ? 2135 : StandIns.FreePort();
+            var app = StandIns.CopyOutlook(Path.Combine(home, "app"), port, debugMode);
             if (serverOptions != null)
-            {
-                server = Process.Start(new ProcessStartInfo("mono", "\"" + Bin("BookingServer.exe") + "\" " + port + " " + serverOptions)
-                    { UseShellExecute = false, RedirectStandardOutput = true });
-                Assert.Contains("listening", server.StandardOutput.ReadLine());
-            }
+                server = StandIns.StartServer(port, serverOptions);
             var info = new ProcessStartInfo("setsid", "xvfb-run -a mono \"" + Path.Combine(app, "Outlook.exe") + "\"")
                 { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
             info.EnvironmentVariables["HOME"] = home;
@@ -129,7 +110,7 @@ namespace QuabeLio.Tests
             Start("");
 
             Wait(() => Log.Contains("Addin upgrade available"));
-            Assert.Equal(File.ReadAllText(Bin("QuabeLioUpdate-2.4.0.0.txt")), File.ReadAllText(Path.Combine(Folder, "QuabeLioUpdate-2.4.0.0.txt")));
+            Assert.Equal(File.ReadAllText(StandIns.Bin("QuabeLioUpdate-2.4.0.0.txt")), File.ReadAllText(Path.Combine(Folder, "QuabeLioUpdate-2.4.0.0.txt")));
             Do("dialogs", "A new version of the Tallerel Booking add-in is available.");
             Quit();
         }
@@ -167,7 +148,7 @@ namespace QuabeLio.Tests
         [Fact]
         public void TheFakeServerAnswersAnUnmatchedRequestWith404AndKeepsServing()
         {
-            var port = FreePort();
+            var port = StandIns.FreePort();
             using (var fake = new FakeHttpServer("localhost", port) { ContinueOnFailedExpectation = true })
             {
                 fake.Stub(new ApiExpectation { Method = "POST", Url = "/Booking.NET/OutlookService.mvc/GetUserIdByDistinguishedName", Request = "distinguishedName=cn=jdoe", Response = "1" });

@@ -23,7 +23,6 @@ namespace QuabeLio.Tests
     {
         private const string Dn = Session.Org + "aberg";
         private readonly string home = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-        private readonly string bin = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
         private readonly int port = 20000 + Math.Abs(Guid.NewGuid().GetHashCode() % 10000); // below the ephemeral ports
         private Process server;
         private OutlookApp app;
@@ -36,9 +35,7 @@ namespace QuabeLio.Tests
 
         private void Serve(string options = "--auth-mode 2")
         {
-            server = Process.Start(new ProcessStartInfo("mono", bin + "BookingServer.exe " + port + " --latest-version 2.3.0.0 " + options)
-                { UseShellExecute = false, RedirectStandardOutput = true });
-            server.StandardOutput.ReadLine(); // listening
+            server = StandIns.StartServer(port, "--latest-version 2.3.0.0 " + options);
         }
 
         private string Log => home + "/.config/Tallerel/Tallerel.log.dat";
@@ -54,9 +51,7 @@ namespace QuabeLio.Tests
         private void Outlook(string options, params string[] commands)
         {
             if (options != null) Serve(options);
-            var dir = Directory.CreateDirectory(home + "/bin").FullName;
-            foreach (var file in Directory.GetFiles(bin)) File.Copy(file, dir + "/" + Path.GetFileName(file));
-            File.WriteAllText(dir + "/WelreDor.dll.config", File.ReadAllText(bin + "WelreDor.dll.config").Replace(":2135/", ":" + port + "/"));
+            var dir = StandIns.CopyOutlook(home + "/bin", port);
             var info = new ProcessStartInfo("xvfb-run", "-a mono " + dir + "/Outlook.exe") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
             info.EnvironmentVariables["HOME"] = home;
             using (var outlook = Process.Start(info))
@@ -135,7 +130,7 @@ namespace QuabeLio.Tests
 
         private List<string> Monitor()
         {
-            app = new OutlookApp(new Session(bin + "mailbox.txt"));
+            app = new OutlookApp(new Session(StandIns.Bin("mailbox.txt")));
             var type = typeof(CalendarEvent).Assembly.GetType("QuabeLio.Calendar.CalendarMonitor");
             var monitor = Activator.CreateInstance(type, new CalendarContext(), app.OpenExplorer(), true, true);
             var events = new List<string>();

@@ -1,9 +1,7 @@
 using System;
 using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Windows.Forms;
 using Microsoft.Office.Interop.Outlook;
 using QuabeLio.Net;
@@ -36,17 +34,9 @@ namespace QuabeLio.Tests
 
         private Connectivity Start(params string[] options)
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            var port = StandIns.FreePort();
             if (options[0] != "down")
-            {
-                var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BookingServer.exe");
-                server = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + port + " " + string.Join(" ", options))
-                    { UseShellExecute = false, RedirectStandardOutput = true });
-                Assert.Contains("listening", server.StandardOutput.ReadLine());
-            }
+                server = StandIns.StartServer(port, string.Join(" ", options));
             settings.GetType().GetProperty("SiteUrl").SetValue(settings, "http://localhost:" + port + "/");
             session = new TallerelHttpSession(settings);
             var connectivity = new Connectivity(session, new Context(), settings);

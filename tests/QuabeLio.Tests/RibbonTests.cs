@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Newtonsoft.Json.Linq;
@@ -19,6 +18,7 @@ namespace QuabeLio.Tests
         private readonly string day = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd");
         private Process server;
         private string site;
+        private int port;
 
         public void Dispose()
         {
@@ -28,25 +28,16 @@ namespace QuabeLio.Tests
 
         private void Server(string options = "")
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            port = StandIns.FreePort();
             site = "http://localhost:" + port + "/";
-            server = Process.Start(new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BookingServer.exe ") + port + " --auth-mode 2 " + options) { UseShellExecute = false, RedirectStandardOutput = true });
-            Assert.Contains("listening", server.StandardOutput.ReadLine());
+            server = StandIns.StartServer(port, "--auth-mode 2 " + options);
         }
 
         private string New(string subject, string command = "new") { return command + " " + subject + "|" + day + " 10:00|" + day + " 11:00|"; }
 
         private string Outlook(params object[] steps)
         {
-            var dir = AppDomain.CurrentDomain.BaseDirectory;
-            var bin = Directory.CreateDirectory(home + "/bin").FullName;
-            foreach (var file in Directory.GetFiles(dir, "*.dll").Concat(new[] { "Outlook.exe", "mailbox.txt", "WelreDor.dll.config" }))
-                File.Copy(Path.Combine(dir, file), bin + "/" + Path.GetFileName(file));
-            var config = bin + "/WelreDor.dll.config";
-            File.WriteAllText(config, File.ReadAllText(config).Replace("http://localhost:2135/", site));
+            var bin = StandIns.CopyOutlook(home + "/bin", port);
             var info = new ProcessStartInfo("xvfb-run", "-a mono " + bin + "/Outlook.exe") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
             info.EnvironmentVariables["HOME"] = home;
             info.EnvironmentVariables["XDG_CONFIG_HOME"] = home + "/config";
