@@ -108,11 +108,14 @@ namespace QuabeLio.Tests
         public void BookOtherBooksAnOtherResourceByCategory()
         {
             Server();
-            var output = Outlook(New("Team"), "open 1", "choose Book Other|Kaffe", "calendar");
+            var output = Outlook(New("Team"), "open 1", "invite Bo Lind", "send", "open 1", "choose Book Other|Kaffe", "calendar");
 
             Assert.Contains("menu Forplejning [] visible, enabled", output);
-            Assert.Contains("#1 Team | " + day + " 10:00 - 11:00 | Kaffe, Kobenhavn | \n", output);
+            Assert.Contains("#1 Team | " + day + " 10:00 - 11:00 | Kaffe, Kobenhavn | Bo Lind\n", output);
             Assert.Equal(12, (int)Meetings().Single()["Bookings"][0]["ResourceId"]);
+            // the booking carries free/busy in 30-minute blocks from today: Bo Lind is busy 09:00-10:00
+            Assert.Contains("IncludeFreeBusy = True, Participants = [{ DisplayName = Anna Berg, FreeBusy =  }, { DisplayName = Bo Lind, FreeBusy = " + new string('0', 18) + "22",
+                            File.ReadAllText(home + "/config/Tallerel/Tallerel.log.dat"));
         }
 
         [Fact]

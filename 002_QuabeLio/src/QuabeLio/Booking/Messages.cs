@@ -3,6 +3,7 @@ namespace QuabeLio.Booking
     /// <summary>Keys of the localized messages (see Localization/Localizer.resx).</summary>
     public static class Messages
     {
+        public static string CouldNotBookResource { get { return "CouldNotBookResource"; } }
         public static string CouldNotConnectToServer { get { return "CouldNotConnectToServer"; } }
         public static string ErrorInitializeAddin { get { return "ErrorInitializeAddin"; } }
         public static string NewVersionAvailable { get { return "NewVersionAvailable"; } }

@@ -135,7 +135,7 @@ namespace QuabeLio.Services
         {
             try
             {
-                var scenario = _scenarioStrategy.CreateBrowserScenario(_appointmentItem.ToFullDescriptor());
+                var scenario = _scenarioStrategy.CreateBrowserScenario(_appointmentItem.ToFullDescriptor(true));
                 scenario.Completed = completionData => Complete(AppointmentScenarioStrategy.ParseCompletionData(completionData));
                 BrowserDialog.Show(scenario);
             }
@@ -150,11 +150,11 @@ namespace QuabeLio.Services
         {
             try
             {
-                var meeting = _scenarioStrategy.QuickBook(_appointmentItem.ToFullDescriptor(), e.Resource);
+                var meeting = _scenarioStrategy.QuickBook(_appointmentItem.ToFullDescriptor(true), e.Resource);
                 if (meeting == null)
                 {
                     Log.Warn(RibbonLogEvents.BookingFailed, "The server did not book the resource", new { e.Resource.Id, e.Resource.Name });
-                    Notifier.Error(e.Resource.Name + " could not be booked.");
+                    Notifier.Error(Messages.CouldNotBookResource.Localize(e.Resource.Name));
                     return;
                 }
                 Complete(meeting);
