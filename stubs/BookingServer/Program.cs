@@ -27,7 +27,7 @@ namespace BookingServer
         }
 
         // Usage: BookingServer.exe [port] [--seed file] [--suspended reason] [--disable ModuleName]... [--auth-mode 1|2]
-        //        [--latest-version x.y.z.w] [--message text] [--set SettingName=true|false]...
+        //        [--latest-version x.y.z.w] [--set SettingName=true|false]...
         static int Main(string[] args)
         {
             var port = 2135;
@@ -46,7 +46,6 @@ namespace BookingServer
                     case "--disable": changes.Add(s => s.DisabledModules.Add(v)); break;
                     case "--auth-mode": changes.Add(s => s.AuthenticationMode = int.Parse(v)); break;
                     case "--latest-version": changes.Add(s => s.LatestVersion = v); break;
-                    case "--message": changes.Add(s => s.Message = v); break;
                     case "--set": changes.Add(s => s.Settings[v.Split('=')[0]] = bool.Parse(v.Split('=')[1])); break;
                     default: Console.Error.WriteLine("Unknown option " + option); return 2;
                 }

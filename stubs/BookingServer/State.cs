@@ -65,7 +65,7 @@ namespace BookingServer
         public const string OutlookCookie = ".ASPXAUTHOutlook", WebCookie = ".ASPXAUTH";
         public static readonly JsonSerializerSettings In = new JsonSerializerSettings { DateParseHandling = DateParseHandling.DateTimeOffset };
 
-        public string ServerVersion = "2.3.0.4064", LatestVersion = "2.4.0.0", UpdateFile, SuspendedReason = "", Message;
+        public string ServerVersion = "2.3.0.4064", LatestVersion = "2.4.0.0", UpdateFile, SuspendedReason = "";
         public int AuthenticationMode = 1;
         public bool Suspended;
         public List<string> DisabledModules = new List<string>();
@@ -82,7 +82,7 @@ namespace BookingServer
             return new
             {
                 ServerVersion = new { v.Major, v.Minor, v.Build, v.Revision }, AuthenticationMode, Suspended, SuspendedReason = SuspendedReason ?? "",
-                DisabledModules = DisabledModules.Count == 0 ? null : DisabledModules, Message,
+                DisabledModules = DisabledModules.Count == 0 ? null : DisabledModules,
                 OutlookAuthCookieName = OutlookCookie, WebAuthCookieName = WebCookie, Settings,
             };
         }

@@ -28,5 +28,6 @@ namespace Tallerel
         ModulesDisposed,
         BackgroundTaskFailed,
         DebugAssertFailed,
+        AddInUpdateCheckFailed,
     }
 }

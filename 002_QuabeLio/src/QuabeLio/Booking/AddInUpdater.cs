@@ -61,7 +61,7 @@ namespace QuabeLio.Booking
             }
             catch (Exception ex)
             {
-                Log.Error(UncategorizedLogEvents.Uncategorized_461, "Checking for an add-in update failed", ex);
+                Log.Error(OutlookAddInLogEvents.AddInUpdateCheckFailed, "Checking for an add-in update failed", ex);
                 status = AddInUpdateEventArgs.CheckFailed;
             }
             finally
