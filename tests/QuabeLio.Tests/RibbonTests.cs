@@ -18,6 +18,7 @@ namespace QuabeLio.Tests
         private readonly string day = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd");
         private Process server;
         private string site;
+        private string Log => home + "/config/Tallerel/Tallerel.log.dat";
         private int port;
 
         public void Dispose()
@@ -47,10 +48,9 @@ namespace QuabeLio.Tests
             {
                 process.OutputDataReceived += (o, e) => { lock (output) output.AppendLine(e.Data); };
                 process.BeginOutputReadLine();
-                var log = home + "/config/Tallerel/Tallerel.log.dat";
-                WaitFor(() => File.Exists(log) && File.ReadAllText(log).Contains("Authenticated"));
+                WaitFor(() => File.Exists(Log) && File.ReadAllText(Log).Contains("Authenticated"));
                 // the start-up update check shows a notice: dismissed until the check is logged as handled
-                WaitFor(() => { process.StandardInput.WriteLine("dismiss"); return File.ReadAllText(log).Contains("Uncategorized_46"); });
+                WaitFor(() => { process.StandardInput.WriteLine("dismiss"); return File.ReadAllText(Log).Contains("Uncategorized_46"); });
                 foreach (var step in steps)
                 {
                     process.StandardInput.WriteLine(step as string ?? "mark");
@@ -115,7 +115,7 @@ namespace QuabeLio.Tests
             Assert.Equal(12, (int)Meetings().Single()["Bookings"][0]["ResourceId"]);
             // the booking carries free/busy in 30-minute blocks from today: Bo Lind is busy 09:00-10:00
             Assert.Contains("IncludeFreeBusy = True, Participants = [{ DisplayName = Anna Berg, FreeBusy =  }, { DisplayName = Bo Lind, FreeBusy = " + new string('0', 18) + "22",
-                            File.ReadAllText(home + "/config/Tallerel/Tallerel.log.dat"));
+                            File.ReadAllText(Log));
         }
 
         [Fact]
