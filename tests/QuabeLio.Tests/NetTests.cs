@@ -29,6 +29,7 @@ namespace QuabeLio.Tests
         public void Dispose()
         {
             settings.SetPasswordForDistinguishedName(Dn, "");
+            settings.SetPasswordForDistinguishedName(Dn + "2", "");
             if (server != null) { server.Kill(); server.Dispose(); }
         }
 
@@ -84,6 +85,19 @@ namespace QuabeLio.Tests
             connectivity.Connect();
 
             Assert.True(connectivity.IsAuthenticated);
+        }
+
+        [Fact]
+        public void AnAccountWhoseNameStartsWithTheProfilesKeepsItsOwnPassword()
+        {
+            settings.SetPasswordForDistinguishedName(Dn + "2", "other");
+            settings.SetPasswordForDistinguishedName(Dn, "secret");
+            var connectivity = Start("");
+
+            connectivity.Connect();
+
+            Assert.True(connectivity.IsAuthenticated);
+            Assert.Equal("other", settings.GetPasswordForDistinguishedName(Dn + "2"));
         }
 
         [Fact]

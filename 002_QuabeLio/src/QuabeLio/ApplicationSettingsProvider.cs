@@ -169,7 +169,7 @@ namespace QuabeLio
                 var profileEntry = GetProfileForDistinguishedName(distinguishedName);
                 // The stale entry is removed before the new one is added, so each distinguished
                 // name keeps one entry.
-                if (profileEntry != null) RemoveProfileForDistinguishedName(profileEntry);
+                if (profileEntry != null) GetProfiles().Remove(profileEntry);
                 profileEntry = distinguishedName + PROFILE_PASSWORD_SEPARATOR + Encrypt(password);
                 GetProfiles().Add(profileEntry);
             }
@@ -180,10 +180,9 @@ namespace QuabeLio
         {
             foreach (var profile in GetProfiles())
             {
-                // Matches by case-insensitive prefix, so a name that is a prefix of another
-                // account's name can match that account's entry; the first match in list order
-                // wins.
-                if (profile.StartsWith(distinguishedName, StringComparison.InvariantCultureIgnoreCase))
+                // Matches the name with its separator, case-insensitively, so a name that is a
+                // prefix of another account's name does not match that account's entry.
+                if (profile.StartsWith(distinguishedName + PROFILE_PASSWORD_SEPARATOR, StringComparison.InvariantCultureIgnoreCase))
                 {
                     return profile;
                 }

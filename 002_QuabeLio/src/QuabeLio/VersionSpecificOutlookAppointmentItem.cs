@@ -52,12 +52,14 @@ namespace QuabeLio
 			{
 				using (var session = ComProxy.For<NameSpace>(Item.Session))
 				{
-					Recipient ownerRecipient = ResolveOwner(session.Proxy);
-
-					ParticipantResolver resolver = CreateParticipantResolver();
-					// Free/busy is read from the item's Start, so it depends on this item even
-					// when the descriptor comes from the cache.
-					descriptor.FreeBusy = resolver.GetFreeBusyForParticipant(ownerRecipient.AddressEntry, Start, true);
+					using (var ownerRecipient = ComProxy.For<Recipient>(ResolveOwner(session.Proxy)))
+					using (var ownerEntry = ComProxy.For<AddressEntry>(ownerRecipient.Proxy.AddressEntry))
+					{
+						ParticipantResolver resolver = CreateParticipantResolver();
+						// Free/busy is read from the item's Start, so it depends on this item even
+						// when the descriptor comes from the cache.
+						descriptor.FreeBusy = resolver.GetFreeBusyForParticipant(ownerEntry.Proxy, Start, true);
+					}
 				}
 			}
 			stopwatch.Stop();
@@ -105,12 +107,16 @@ namespace QuabeLio
 		{
 			using (var session = ComProxy.For<NameSpace>(Item.Session))
 			{
-				AddressEntry entry = ResolveOwner(session.Proxy).AddressEntry;
-				if (!entry.IsExchangeAddress())
+				using (var owner = ComProxy.For<Recipient>(ResolveOwner(session.Proxy)))
+				using (var ownerEntry = ComProxy.For<AddressEntry>(owner.Proxy.AddressEntry))
 				{
-					Log.Info((LogEventType)UncategorizedLogEvents.Uncategorized_482, "Lookup of item owner didn't yield an Exchange user.");
+					AddressEntry entry = ownerEntry.Proxy;
+					if (!entry.IsExchangeAddress())
+					{
+						Log.Info((LogEventType)UncategorizedLogEvents.Uncategorized_482, "Lookup of item owner didn't yield an Exchange user.");
+					}
+					return CreateParticipantResolver().ParseParticipant(entry);
 				}
-				return CreateParticipantResolver().ParseParticipant(entry);
 			}
 		}
 

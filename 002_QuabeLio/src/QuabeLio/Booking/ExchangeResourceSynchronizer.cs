@@ -109,21 +109,25 @@ namespace QuabeLio.Booking
 
                 for (var i = 1; i < count + 1; i++)
                 {
-                    var re = recipients[i];
-                    var address = re.Address;
+                    using (var recipient = ComProxy.For<Recipient>(recipients[i]))
+                    {
+                        var re = recipient.Proxy;
+                        var address = re.Address;
 
-                    if (!string.IsNullOrEmpty(address) && re.IsSendable())
-                        invitedAttendeeAddresses.Add(address);
+                        if (!string.IsNullOrEmpty(address) && re.IsSendable())
+                            invitedAttendeeAddresses.Add(address);
 
-                    if (coexistedExchangeResources.Any(x => x.HasExchangeAddress(address)) &&
-                        !resources.Any(x => x.HasExchangeAddress(address)))
-                        indices.Add(i);
+                        if (coexistedExchangeResources.Any(x => x.HasExchangeAddress(address)) &&
+                            !resources.Any(x => x.HasExchangeAddress(address)))
+                            indices.Add(i);
+                    }
                 }
 
                 // Adding goes by distinguished name and resolves at once, so the new recipient is
                 // tied to the directory entry.
                 foreach (var res in resources.Where(res => !invitedAttendeeAddresses.Any(res.HasExchangeAddress)))
-                    recipi.Proxy.Add(res.ExchangeDistinguishedName).Resolve();
+                    using (var added = ComProxy.For<Recipient>(recipi.Proxy.Add(res.ExchangeDistinguishedName)))
+                        added.Proxy.Resolve();
 
                 // Removal runs from the highest index down; for indexes 2 and 5, removing 5 first
                 // keeps 2 pointing at the same recipient.

@@ -84,14 +84,14 @@ namespace QuabeLio.Modules
             if (userDecision == DialogResult.Cancel)
                 return;
 
-            var processingDialog = new ProcessingDialog(SynchronizeCalendar)
+            using (var processingDialog = new ProcessingDialog(SynchronizeCalendar)
                 {
                     Cancellable = true,
                     Icon = Images.TallerelIcon,
                     Text = Labels.ProcessingHeader.Localize(),
                     StatusMessage = Messages.Synchronizing.Localize(),
-                };
-            processingDialog.ShowDialog(Context.OutlookWindow);
+                })
+                processingDialog.ShowDialog(Context.OutlookWindow);
         }
 
         private void SynchronizeCalendar(ProcessingDialog dialog)
@@ -165,7 +165,7 @@ namespace QuabeLio.Modules
             // The date string follows the current culture's short format; the culture is logged
             // alongside to help match it.
             var filter = "[Start] >= '" + dateToday.ToShortDateString() + "'";
-            var culture = System.Threading.Thread.CurrentThread.CurrentUICulture;
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
             Log.Info(OutlookServiceLogEvents.ResolveFilterForOutlookSync, "resolved filter for outlook sync", new
                 {
                     Filter = filter,
