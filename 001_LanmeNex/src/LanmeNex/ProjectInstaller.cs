@@ -84,6 +84,10 @@ namespace LanmeNex
             {
                 serviceExists = false;
             }
+            finally
+            {
+                service.Dispose();
+            }
         }
         #endregion
 
@@ -115,8 +119,9 @@ namespace LanmeNex
                 {
                     iretries++;
                     // WaitForStatus throws System.ServiceProcess.TimeoutException when the time
-                    // runs out. The catch below logs it, so a first timeout ends the loop.
-                    service.WaitForStatus(ServiceControllerStatus.Running, timeout);
+                    // runs out. Only the last try's timeout reaches the catch below and is logged.
+                    try { service.WaitForStatus(ServiceControllerStatus.Running, timeout); }
+                    catch (System.ServiceProcess.TimeoutException) when (iretries < 3) { }
                 }
             }
             catch (Exception ex)
@@ -124,6 +129,10 @@ namespace LanmeNex
                 // Errors are logged rather than rethrown, so a failed start never fails the
                 // install.
                 EventLog.WriteEntry(_serviceName, ex.ToString(), EventLogEntryType.Error);
+            }
+            finally
+            {
+                service.Dispose();
             }
         }
 
@@ -148,12 +157,17 @@ namespace LanmeNex
                 while (service.Status != ServiceControllerStatus.Stopped && irestries < 3)
                 {
                     irestries++;
-                    service.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
+                    try { service.WaitForStatus(ServiceControllerStatus.Stopped, timeout); }
+                    catch (System.ServiceProcess.TimeoutException) when (irestries < 3) { }
                 }
             }
             catch (Exception ex)
             {
                 EventLog.WriteEntry(_serviceName, ex.ToString(), EventLogEntryType.Error);
+            }
+            finally
+            {
+                service.Dispose();
             }
         }
 
