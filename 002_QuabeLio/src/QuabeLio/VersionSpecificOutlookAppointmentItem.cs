@@ -63,7 +63,7 @@ namespace QuabeLio
 				}
 			}
 			stopwatch.Stop();
-			Log.Info((LogEventType)OutlookAddInLogEvents.AppointmentOwnerRetrieved, "Appointment owner retrieved", new { ElapsedMilliseconds = stopwatch.ElapsedMilliseconds, IncludeFreeBusy = includeFreeBusy });
+			Log.Info(OutlookAddInLogEvents.AppointmentOwnerRetrieved, "Appointment owner retrieved", new { ElapsedMilliseconds = stopwatch.ElapsedMilliseconds, IncludeFreeBusy = includeFreeBusy });
 			return descriptor;
 		}
 
@@ -88,7 +88,7 @@ namespace QuabeLio
 			}
 			catch (Exception ex)
 			{
-				Log.Error((LogEventType)UncategorizedLogEvents.Uncategorized_748, "Error occurred while creating organizer descriptor", ex);
+				Log.Error(UncategorizedLogEvents.Uncategorized_748, "Error occurred while creating organizer descriptor", ex);
 			}
 			finally
 			{
@@ -97,7 +97,7 @@ namespace QuabeLio
 				if (organizer.IsComObject()) { Marshal.ReleaseComObject(organizer); }
 			}
 			if (descriptor != null) { return descriptor.Clone(); }
-			Log.Info((LogEventType)UncategorizedLogEvents.Uncategorized_481, "Was unable to create descriptor for the appointment organizer. Will return descriptor for owner instead.");
+			Log.Info(UncategorizedLogEvents.Uncategorized_481, "Was unable to create descriptor for the appointment organizer. Will return descriptor for owner instead.");
 			// The owner is returned without free/busy data, matching what the organizer path would
 			// return.
 			return GetAppointmentOwner(false);
@@ -113,7 +113,7 @@ namespace QuabeLio
 					AddressEntry entry = ownerEntry.Proxy;
 					if (!entry.IsExchangeAddress())
 					{
-						Log.Info((LogEventType)UncategorizedLogEvents.Uncategorized_482, "Lookup of item owner didn't yield an Exchange user.");
+						Log.Info(UncategorizedLogEvents.Uncategorized_482, "Lookup of item owner didn't yield an Exchange user.");
 					}
 					return CreateParticipantResolver().ParseParticipant(entry);
 				}
@@ -129,28 +129,28 @@ namespace QuabeLio
 			bool failure = false;
 			if (ownerRecipient == null)
 			{
-				Log.Error((LogEventType)UncategorizedLogEvents.Uncategorized_749, " ParticipantResolver.LookupRecipientByDistinguishedName returned null.");
+				Log.Error(UncategorizedLogEvents.Uncategorized_749, " ParticipantResolver.LookupRecipientByDistinguishedName returned null.");
 				failure = true;
 			}
 			else if (!ownerRecipient.Resolve())
 			{
-				Log.Error((LogEventType)UncategorizedLogEvents.Uncategorized_750, "Could not resolve owner retrieved by ID.");
+				Log.Error(UncategorizedLogEvents.Uncategorized_750, "Could not resolve owner retrieved by ID.");
 				failure = true;
 			}
 			else if (ownerRecipient.Address == ownerRecipient.Name)
 			{
-				Log.Error((LogEventType)UncategorizedLogEvents.Uncategorized_751, "It appears that the owner retrieved by ID does not exists.");
+				Log.Error(UncategorizedLogEvents.Uncategorized_751, "It appears that the owner retrieved by ID does not exists.");
 				failure = true;
 			}
 			if (failure)
 			{
-				Log.Info((LogEventType)UncategorizedLogEvents.Uncategorized_483, "Resolving owner by DN...");
+				Log.Info(UncategorizedLogEvents.Uncategorized_483, "Resolving owner by DN...");
 				// As a fallback, a recipient is created from the owner DN. Its result is returned
 				// even if the addresses differ; the mismatch is only logged.
 				ownerRecipient = session.CreateRecipient(ItemOwnerAddress);
 				if (ownerRecipient.AddressEntry.IsExchangeAddress() && !ownerRecipient.AddressEntry.Address.Equals(ItemOwnerAddress, StringComparison.InvariantCultureIgnoreCase))
 				{
-					Log.Info((LogEventType)UncategorizedLogEvents.Uncategorized_484, string.Format("The resolved ExchangeAddress ({0}) does not match the ItemOwnerAddress obtained by parsing StoreEntryId ({1}). This might indicate that the company's Exchange provider has changed since this calendar was added to the current Outlook profile. Remove and re-add the calendar to mitigate this. OAB (Offline Address Book) files in user settings folder (e.g. C:\\Users\\{{User name}}\\AppData\\Local\\Microsoft\\Outlook) should possibly also be deleted.", ownerRecipient.AddressEntry.Address, ItemOwnerAddress));
+					Log.Info(UncategorizedLogEvents.Uncategorized_484, string.Format("The resolved ExchangeAddress ({0}) does not match the ItemOwnerAddress obtained by parsing StoreEntryId ({1}). This might indicate that the company's Exchange provider has changed since this calendar was added to the current Outlook profile. Remove and re-add the calendar to mitigate this. OAB (Offline Address Book) files in user settings folder (e.g. C:\\Users\\{{User name}}\\AppData\\Local\\Microsoft\\Outlook) should possibly also be deleted.", ownerRecipient.AddressEntry.Address, ItemOwnerAddress));
 				}
 			}
 			return ownerRecipient;
@@ -167,7 +167,7 @@ namespace QuabeLio
 					string userEntryID = OutlookContext.CurrentProfile.UserEntryID;
 					if (string.IsNullOrEmpty(userEntryID))
 					{
-						Log.Info((LogEventType)UncategorizedLogEvents.Uncategorized_485, "Cannot verify user EntryID preamble because the EntryID of the current user has not beem obtained.");
+						Log.Info(UncategorizedLogEvents.Uncategorized_485, "Cannot verify user EntryID preamble because the EntryID of the current user has not beem obtained.");
 						return;
 					}
 					// The expected EntryID ends with the user's DN, hex-encoded in the current
@@ -176,7 +176,7 @@ namespace QuabeLio
 					var suffixHex = OutlookContext.CurrentProfile.UserDistinguishedName.ToHex(Encoding.GetEncoding(System.Threading.Thread.CurrentThread.CurrentCulture.TextInfo.ANSICodePage)) + "00";
 					if (!userEntryID.EndsWith(suffixHex))
 					{
-						Log.Error((LogEventType)UncategorizedLogEvents.Uncategorized_752, "Cannot verify user EntryID preamble because the EntryID is of a different scheme than expected.");
+						Log.Error(UncategorizedLogEvents.Uncategorized_752, "Cannot verify user EntryID preamble because the EntryID is of a different scheme than expected.");
 						return;
 					}
 					if (!userEntryID.StartsWith(Utils.UserEntryIDPreamble))
@@ -184,14 +184,14 @@ namespace QuabeLio
 						// Removing the DN suffix leaves only the leading bytes, which are then
 						// used as the preamble for later lookups.
 						var preamble = userEntryID.Replace(suffixHex, string.Empty);
-						Log.Info((LogEventType)UncategorizedLogEvents.Uncategorized_486, "The EntryID of the current user did not have the expected preamble. Setting Utils.UserEntryIDPreamable to the current user EntryID preamble:  " + preamble);
+						Log.Info(UncategorizedLogEvents.Uncategorized_486, "The EntryID of the current user did not have the expected preamble. Setting Utils.UserEntryIDPreamable to the current user EntryID preamble:  " + preamble);
 						Utils.UserEntryIDPreamble = preamble;
 
 						// A preamble of a different length is still used; the difference is only
 						// logged.
 						if (preamble.Length != Utils.AssumedPreambleLength)
 						{
-							Log.Info((LogEventType)UncategorizedLogEvents.Uncategorized_487, string.Format("The length of the new preamble ({0}) is different from assumption ({1}).", preamble.Length, Utils.AssumedPreambleLength));
+							Log.Info(UncategorizedLogEvents.Uncategorized_487, string.Format("The length of the new preamble ({0}) is different from assumption ({1}).", preamble.Length, Utils.AssumedPreambleLength));
 						}
 					}
 				}
@@ -250,7 +250,7 @@ namespace QuabeLio
 		/// </summary>
 		private void Item_Send(ref bool Cancel)
 		{
-			Log.Info((LogEventType)OutlookServiceLogEvents.ItemSaved, "Item_Send", new { Saved = this.Saved });
+			Log.Info(OutlookServiceLogEvents.ItemSaved, "Item_Send", new { Saved = this.Saved });
 			base.OnItemSend();
 		}
 
@@ -259,7 +259,7 @@ namespace QuabeLio
 		/// </summary>
 		private void Item_Write(ref bool Cancel)
 		{
-			Log.Info((LogEventType)OutlookServiceLogEvents.ItemWrite, "Item_Write", new { Saved = this.Saved });
+			Log.Info(OutlookServiceLogEvents.ItemWrite, "Item_Write", new { Saved = this.Saved });
 			base.OnItemWrite();
 		}
 
@@ -325,7 +325,7 @@ namespace QuabeLio
 			}
 			catch (Exception exception)
 			{
-				Log.Error((LogEventType)OutlookServiceLogEvents.ClosedEventHandlerFailed, "An error has occurred in one of the Closed event-handlers", exception);
+				Log.Error(OutlookServiceLogEvents.ClosedEventHandlerFailed, "An error has occurred in one of the Closed event-handlers", exception);
 			}
 			finally
 			{
@@ -349,7 +349,7 @@ namespace QuabeLio
 
 		protected override TimeZoneInfo GetNativeStartTimeZone()
 		{
-			if (!SafeToCOMInteract) { throw new UnsafeCOMInteractionException(string.Format("Not safe to invoke GetNativeStartTimeZone()")); }
+			if (!SafeToCOMInteract) { throw new UnsafeCOMInteractionException("Not safe to invoke GetNativeStartTimeZone()"); }
 			TimeZone tz = Item.StartTimeZone;
 			try
 			{
@@ -364,7 +364,7 @@ namespace QuabeLio
 
 		protected override TimeZoneInfo GetNativeEndTimeZone()
 		{
-			if (!SafeToCOMInteract) { throw new UnsafeCOMInteractionException(string.Format("Not safe to invoke GetNativeEndTimeZone()")); }
+			if (!SafeToCOMInteract) { throw new UnsafeCOMInteractionException("Not safe to invoke GetNativeEndTimeZone()"); }
 			TimeZone tz = Item.EndTimeZone;
 			try
 			{
@@ -488,7 +488,7 @@ namespace QuabeLio
 		{
 			// Remaining references are reported only after the inspector has closed, because
 			// before that Outlook is expected to still hold the item.
-			if (_hasInspectorBeenClosed && referenceCount > 0) { Log.Error((LogEventType)OutlookServiceLogEvents.ComObjectNotDisposed, "Underlying COM-object hasn't been properly disposed.", new { ReferenceCount = referenceCount }); }
+			if (_hasInspectorBeenClosed && referenceCount > 0) { Log.Error(OutlookServiceLogEvents.ComObjectNotDisposed, "Underlying COM-object hasn't been properly disposed.", new { ReferenceCount = referenceCount }); }
 		}
 
 		protected virtual int ReleaseComObject(object comObject)

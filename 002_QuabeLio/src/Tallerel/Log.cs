@@ -12,7 +12,6 @@ namespace Tallerel
     public static class Log
     {
         private static readonly object SyncRoot = new object();
-        private static readonly Type[] EventTypes = { typeof(UncategorizedLogEvents), typeof(OutlookAddInLogEvents), typeof(OutlookServiceLogEvents) };
 
         public static string FilePath
         {
@@ -31,7 +30,7 @@ namespace Tallerel
 
         private static void Write(string level, Enum eventType, string message, object data, Exception exception)
         {
-            var line = string.Format("{0:yyyy-MM-dd HH:mm:ss.fff} {1} {2} {3}{4}{5}", DateTime.Now, level, NameOf(eventType), message,
+            var line = string.Format("{0:yyyy-MM-dd HH:mm:ss.fff} {1} {2} {3}{4}{5}", DateTime.Now, level, eventType, message,
                                      data == null ? "" : " " + Describe(data), exception == null ? "" : Environment.NewLine + exception);
             try
             {
@@ -64,15 +63,5 @@ namespace Tallerel
             return items == null || value is string ? Convert.ToString(value) : "[" + string.Join(", ", items.Cast<object>()) + "]";
         }
 
-        private static string NameOf(Enum eventType)
-        {
-            if (!(eventType is LogEventType))
-                return eventType.ToString();
-            var value = Convert.ToInt32(eventType);
-            foreach (var type in EventTypes)
-                if (Enum.IsDefined(type, value))
-                    return Enum.GetName(type, value);
-            return value.ToString();
-        }
     }
 }

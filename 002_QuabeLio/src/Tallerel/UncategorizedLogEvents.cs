@@ -1,6 +1,5 @@
 namespace Tallerel
 {
-    // Each value is its number; the enums have disjoint ranges so a value cast to LogEventType keeps its name.
     public enum UncategorizedLogEvents
     {
         Uncategorized_312 = 312,
