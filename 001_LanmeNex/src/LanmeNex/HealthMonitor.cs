@@ -9,21 +9,20 @@ namespace LanmeNex
     {
         private readonly RegistryMonitor registryMonitor;
         private IContainer components;
-        private readonly Timer t = new Timer();
+        private readonly Timer timer = new Timer();
         public HealthMonitor()
         {
             InitializeComponent();
-            ISystemRegistry registry = new SystemRegistry();
-            registryMonitor = new RegistryMonitor(registry);
+            registryMonitor = new RegistryMonitor(new SystemRegistry());
             // The first check runs 30 seconds after start, not at start. System.Timers.Timer
             // repeats by default, so this is also the gap between checks.
-            t.Interval = 30000; // wait 30 seconds.
-            t.Elapsed += time_Elapsed;
+            timer.Interval = 30000; // wait 30 seconds.
+            timer.Elapsed += timer_Elapsed;
         }
         /// <summary>
         /// Raised on a thread-pool thread, not on the thread that started the service.
         /// </summary>
-        private void time_Elapsed(object sender, ElapsedEventArgs e)
+        private void timer_Elapsed(object sender, ElapsedEventArgs e)
         {
             registryMonitor.DoWork();
         }
@@ -35,8 +34,8 @@ namespace LanmeNex
         protected override void OnStart(string[] args)
         {
             // Enabled and Start() do the same thing; calling both is harmless.
-            t.Enabled = true;
-            t.Start();
+            timer.Enabled = true;
+            timer.Start();
         }
 
         /// <summary>
@@ -44,8 +43,8 @@ namespace LanmeNex
         /// </summary>
         protected override void OnStop()
         {
-            t.Enabled = false;
-            t.Stop();
+            timer.Enabled = false;
+            timer.Stop();
         }
 
         protected override void Dispose(bool disposing)

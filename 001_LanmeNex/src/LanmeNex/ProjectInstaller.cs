@@ -76,7 +76,7 @@ namespace LanmeNex
             {
                 // Reading DisplayName queries the service control manager and throws if no such
                 // service is installed. The value itself is not used.
-                string dn = service.DisplayName;
+                _ = service.DisplayName;
 
                 serviceExists = true;
             }

@@ -211,8 +211,8 @@ namespace LanmeNex
                                                 // text that includes the add-in name. A value that
                                                 // is not binary makes this cast throw, and the
                                                 // per-user catch then skips the rest of that user.
-                                                var s = Encoding.Unicode.GetString((byte[])val);
-                                                if (!string.IsNullOrEmpty(s) && s.IndexOf(progId, StringComparison.OrdinalIgnoreCase) > 0)
+                                                var entryText = Encoding.Unicode.GetString((byte[])val);
+                                                if (!string.IsNullOrEmpty(entryText) && entryText.IndexOf(progId, StringComparison.OrdinalIgnoreCase) > 0)
                                                 {
                                                     // Stops after the first match, so at most one entry
                                                     // per key is removed per tick. Any others are
@@ -234,8 +234,8 @@ namespace LanmeNex
                                             foreach (var name in disabledItemsKey.GetValueNames())
                                             {
                                                 object val = disabledItemsKey.GetValue(name);
-                                                var s = Encoding.Unicode.GetString((byte[])val);
-                                                if (!string.IsNullOrEmpty(s) && s.IndexOf(progId, StringComparison.OrdinalIgnoreCase) > 0)
+                                                var entryText = Encoding.Unicode.GetString((byte[])val);
+                                                if (!string.IsNullOrEmpty(entryText) && entryText.IndexOf(progId, StringComparison.OrdinalIgnoreCase) > 0)
                                                 {
                                                     disabledItemsKey.DeleteValue(name);
                                                     LogInfo(String.Format("Removed {0} from {1}", progId, disabledItemsKey.Name));

@@ -57,18 +57,18 @@ namespace QuabeLio
         {
             try
             {
-                var roamingProfilePath =
+                var roamingConfiguration =
                     ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.PerUserRoaming);
-                if (roamingProfilePath.HasFile) return;
+                if (roamingConfiguration.HasFile) return;
 
-                var roamingAndLocalConfigurationPath =
+                var roamingAndLocalConfiguration =
                     ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.PerUserRoamingAndLocal);
 
-                var oldSettingsPath = GetAddInConfigurationDirectoryPath(roamingAndLocalConfigurationPath);
+                var oldSettingsPath = GetAddInConfigurationDirectoryPath(roamingAndLocalConfiguration);
 
                 if (!Directory.Exists(oldSettingsPath)) return;
 
-                var newSettingsPath = GetAddInConfigurationDirectoryPath(roamingProfilePath);
+                var newSettingsPath = GetAddInConfigurationDirectoryPath(roamingConfiguration);
                 Log.Info(UncategorizedLogEvents.Uncategorized_892, "Migrating settings from: " + oldSettingsPath + " to " + newSettingsPath);
 
                 // Directory.Move fails when the target exists, so any existing roaming folder is
@@ -148,10 +148,10 @@ namespace QuabeLio
         /// </summary>
         public string GetPasswordForDistinguishedName(string distinguishedName)
         {
-            string value = GetProfileForDistinguishedName(distinguishedName);
-            if (value == null) return string.Empty;
-            var index = value.IndexOf(PROFILE_PASSWORD_SEPARATOR) + PROFILE_PASSWORD_SEPARATOR.Length;
-            var encryptedPassword = value.Substring(index);
+            string profileEntry = GetProfileForDistinguishedName(distinguishedName);
+            if (profileEntry == null) return string.Empty;
+            var index = profileEntry.IndexOf(PROFILE_PASSWORD_SEPARATOR) + PROFILE_PASSWORD_SEPARATOR.Length;
+            var encryptedPassword = profileEntry.Substring(index);
             return Decrypt(encryptedPassword);
         }
 

@@ -8,7 +8,7 @@ namespace QuabeLio
     /// </summary>
     public sealed class ConvertImage : System.Windows.Forms.AxHost
     {
-        private ConvertImage() : base((string)null) { }
+        private ConvertImage() : base(null) { }
 
         public static stdole.IPictureDisp Convert(System.Drawing.Image image)
         {

@@ -57,11 +57,11 @@ namespace QuabeLio
 
 				// Check whether we should hide tallerel UI
 				var globalAppointmentId = AppointmentContext.Appointment.GlobalAppointmentID;
-				var calendarItem = IsVCalendarUid(globalAppointmentId);
+				var isVCalendarItem = IsVCalendarUid(globalAppointmentId);
 
-				if(calendarItem) { Log.Info(UncategorizedLogEvents.Uncategorized_312, "Ribbon will be hidden as the opened appointment is a vCalendar/iCalendar item"); }
+				if(isVCalendarItem) { Log.Info(UncategorizedLogEvents.Uncategorized_312, "Ribbon will be hidden as the opened appointment is a vCalendar/iCalendar item"); }
 
-				tallerelRibbonGroup.Visible = tallerelRibbonGroup2.Visible = !calendarItem;
+				tallerelRibbonGroup.Visible = tallerelRibbonGroup2.Visible = !isVCalendarItem;
 				tallerelRibbonGroup.Label = Localizer.Localize(Labels.RoomsAndResources);
 				tallerelRibbonGroup2.Label = Localizer.Localize(Labels.RoomsAndResources);
 				_controller = CreateAppointmentController();
@@ -86,9 +86,9 @@ namespace QuabeLio
 			var applicationService = IoC.Resolve<IApplicationService>();
 			var httpSession = IoC.Resolve<ITallerelHttpSession>();
 			var scenarioStrategy = new AppointmentScenarioStrategy(outlookAppointmentItem, applicationService, httpSession);
-			IQuickBookingRenderer qbr = OutlookCtx.GetServerDefinedConfiguration().QuickBookingEnabled ? new QuickBookingRenderer() : (IQuickBookingRenderer)new NullQuickBookingRenderer();
-			ResourceService rs = new ResourceService(applicationService, outlookAppointmentItem);
-			return new AppointmentController(appointmentProcessor, outlookAppointmentItem, OutlookCtx, scenarioStrategy, GetAppointmentUi(qbr, rs), qbr, applicationService, httpSession, IoC.Resolve<AppointmentDescriptorCache>(), rs);
+			IQuickBookingRenderer quickBookingRenderer = OutlookCtx.GetServerDefinedConfiguration().QuickBookingEnabled ? new QuickBookingRenderer() : (IQuickBookingRenderer)new NullQuickBookingRenderer();
+			ResourceService resourceService = new ResourceService(applicationService, outlookAppointmentItem);
+			return new AppointmentController(appointmentProcessor, outlookAppointmentItem, OutlookCtx, scenarioStrategy, GetAppointmentUi(quickBookingRenderer, resourceService), quickBookingRenderer, applicationService, httpSession, IoC.Resolve<AppointmentDescriptorCache>(), resourceService);
 		}
 
 		private AddInAppointmentUI GetAppointmentUi(IQuickBookingRenderer quickBookingRenderer, ResourceService resourceService)
@@ -168,8 +168,8 @@ namespace QuabeLio
 		private void InitializeComponent()
 		{
 			var factory = Globals.Factory.GetRibbonFactory();
-			this.tab1 = Globals.Factory.GetRibbonFactory().CreateRibbonTab();
-			this.tab2 = Globals.Factory.GetRibbonFactory().CreateRibbonTab();
+			this.tab1 = factory.CreateRibbonTab();
+			this.tab2 = factory.CreateRibbonTab();
 			this.tallerelRibbonGroup = factory.CreateRibbonGroup();
 			this.tallerelRibbonGroup2 = factory.CreateRibbonGroup();
 			this.addBookingsButton = factory.CreateRibbonButton();

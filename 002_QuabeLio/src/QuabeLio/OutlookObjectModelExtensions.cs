@@ -21,12 +21,12 @@ namespace QuabeLio
         {
             // Reads the binary entry ID stored in this MAPI property tag, converts it to a hex
             // string and resolves it through the session.
-            dynamic hexString = item.PropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x00410102");
-            dynamic bytes = item.PropertyAccessor.BinaryToString(hexString);
+            dynamic entryId = item.PropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x00410102");
+            dynamic entryIdHex = item.PropertyAccessor.BinaryToString(entryId);
             var session = item.Session;
             try
             {
-                return session.GetAddressEntryFromID(bytes);
+                return session.GetAddressEntryFromID(entryIdHex);
             }
             finally
             {

@@ -18,7 +18,7 @@ namespace QuabeLio
     /// </summary>
     internal class ParticipantResolver : IParticipantResolver
     {
-        private const string PidLidSmtpAddress = "http://schemas.microsoft.com/mapi/proptag/0x39FE001E";
+        private const string PidTagSmtpAddress = "http://schemas.microsoft.com/mapi/proptag/0x39FE001E";
         private readonly IOutlookContext _context;
 
         /// <summary>
@@ -216,7 +216,7 @@ namespace QuabeLio
                                     // A fallback for entries whose parse gave no SMTP address. A
                                     // failure here is only logged, and the participant is still
                                     // added without one.
-                                    participant.SmtpAddress = Convert.ToString(recipient.GetProperty(PidLidSmtpAddress));
+                                    participant.SmtpAddress = Convert.ToString(recipient.GetProperty(PidTagSmtpAddress));
                                 }
                                 catch (Exception ex)
                                 {
@@ -247,7 +247,7 @@ namespace QuabeLio
                             // on a malformed address, which drops this participant through the
                             // catch.
                             var participantIsInMyDomain = (organizerMailAddress != null && participantMailAddress != null && organizerMailAddress.Host == participantMailAddress.Host);
-                            var addressRepresentsRemoteUser = addressEntry.IsExchangeAddress() || addressEntry.Type == "SMTP" && participantIsInMyDomain;
+                            var lookUpFreeBusy = addressEntry.IsExchangeAddress() || addressEntry.Type == "SMTP" && participantIsInMyDomain;
 
                             Log.Info(OutlookAddInLogEvents.ShouldWeLookUpFreeBusy, "Should we look up free busy time?", new
                             {
@@ -255,7 +255,7 @@ namespace QuabeLio
                                 organizerSmtpAddress = organizer.SmtpAddress,
                                 participantSmtpAddress = participant.SmtpAddress,
                                 participantIsInMyDomain,
-                                lookUpFreeBusy = addressRepresentsRemoteUser
+                                lookUpFreeBusy
                             });
 
                             // .Type is "SMTP" and "EX" for Exchange member
@@ -263,7 +263,7 @@ namespace QuabeLio
                             freeBusyTimer.Start();
                             // External SMTP users get an empty, not-loaded descriptor, so no
                             // lookup is attempted for them.
-                            participant.FreeBusy = addressRepresentsRemoteUser
+                            participant.FreeBusy = lookUpFreeBusy
                                 ? GetFreeBusyForParticipant(addressEntry, appointmentItem.Start, true)
                                 : CreateEmptyFreeBusyDescriptor(appointmentItem.Start);
                             freeBusyTimer.Stop();
@@ -399,14 +399,13 @@ namespace QuabeLio
                 clientStart = now.Date;
             var clientEnd = clientStart.Add(FreeBusyDescriptor.DefaultFreeBusyRangeDuration);
             
-            var freeBusyDescriptor = new FreeBusyDescriptor
+            return new FreeBusyDescriptor
             {
                 FreeBusyString = string.Empty,
                 FreeBusyWasLoaded = false,
                 FreeBusyRange = new DateTimeRangeWithZone(clientStart, clientEnd, TimeZoneInfoHelper.Local),
                 MinutesBlock = FreeBusyDescriptor.DefaultBlockSizeInMinutes
             };
-            return freeBusyDescriptor;
         }
 
         /// <summary>
@@ -579,8 +578,8 @@ namespace QuabeLio
             // Try to get the SMTP Address from the AddressEntry's PropertyAccessor:
             try
             {
-                dynamic crazyVar = addressEntry.PropertyAccessor.GetProperty(PidLidSmtpAddress);
-                return System.Convert.ToString(crazyVar);
+                dynamic smtpAddress = addressEntry.PropertyAccessor.GetProperty(PidTagSmtpAddress);
+                return System.Convert.ToString(smtpAddress);
             }
             catch (Exception ex)
             {

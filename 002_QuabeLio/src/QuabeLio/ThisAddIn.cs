@@ -258,9 +258,9 @@ namespace QuabeLio
                 {
                     var helper = new MapiHelper();
                     dynamic entryId = helper.GetProperty(folder.MAPIOBJECT, PropTag.PR_STORE_ENTRYID).DecodedString;
-                    dynamic consideredPart = Utils.ParseLegacyExchangeDistinguishedNameFromStoreEntryId(entryId);
-                    if (!string.IsNullOrEmpty(consideredPart))
-                        return consideredPart;
+                    dynamic distinguishedName = Utils.ParseLegacyExchangeDistinguishedNameFromStoreEntryId(entryId);
+                    if (!string.IsNullOrEmpty(distinguishedName))
+                        return distinguishedName;
                 }
                 throw new Exception("Could not obtain session user distinguished name", e);
             }

@@ -37,8 +37,7 @@ namespace WelreDor
 
         void _menu_ItemsLoading(object sender, RibbonControlEventArgs e)
         {
-            var handler = Loading;
-            if (Loading != null) handler(this, EventArgs.Empty);
+            Loading?.Invoke(this, EventArgs.Empty);
         }
 
         void _menu_Disposed(object sender, EventArgs e)

@@ -40,21 +40,21 @@ namespace QuabeLio.Booking
 
             // The proxy wraps the Recipients collection in a using block so it is released on
             // every exit, including the early returns inside the loop.
-            using (var recipi = ComProxy.For<Recipients>(item.Recipients))
+            using (var recipientsProxy = ComProxy.For<Recipients>(item.Recipients))
             {
-                var recipients = recipi.Proxy;
+                var recipients = recipientsProxy.Proxy;
                 var count = recipients.Count;
                 var invitedAttendeeAddresses = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
                 // Outlook collections are 1-based, so a count of 3 visits indexes 1, 2 and 3.
                 for (var i = 1; i < count + 1; i++)
                 {
-                    var re = recipients[i];
-                    var address = re.Address;
+                    var recipient = recipients[i];
+                    var address = recipient.Address;
                     
                     // Only addresses of sendable recipients count as invited; a listed but
                     // unsendable resource still needs adding.
-                    if(!string.IsNullOrEmpty(address) && re.IsSendable())
+                    if(!string.IsNullOrEmpty(address) && recipient.IsSendable())
                         invitedAttendeeAddresses.Add(address);
 
                     // A coexisting Exchange resource that is no longer booked means the invitee
@@ -98,9 +98,9 @@ namespace QuabeLio.Booking
                 item.MeetingStatus = OlMeetingStatus.olMeeting;
             }
             
-            using (var recipi = ComProxy.For<Recipients>(item.Recipients))
+            using (var recipientsProxy = ComProxy.For<Recipients>(item.Recipients))
             {
-                var recipients = recipi.Proxy;
+                var recipients = recipientsProxy.Proxy;
                 var count = recipients.Count;
                 var invitedAttendeeAddresses = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
                 // Indexes are collected during the scan and removed afterwards so that removing a
@@ -109,12 +109,12 @@ namespace QuabeLio.Booking
 
                 for (var i = 1; i < count + 1; i++)
                 {
-                    using (var recipient = ComProxy.For<Recipient>(recipients[i]))
+                    using (var recipientProxy = ComProxy.For<Recipient>(recipients[i]))
                     {
-                        var re = recipient.Proxy;
-                        var address = re.Address;
+                        var recipient = recipientProxy.Proxy;
+                        var address = recipient.Address;
 
-                        if (!string.IsNullOrEmpty(address) && re.IsSendable())
+                        if (!string.IsNullOrEmpty(address) && recipient.IsSendable())
                             invitedAttendeeAddresses.Add(address);
 
                         if (coexistedExchangeResources.Any(x => x.HasExchangeAddress(address)) &&
@@ -126,7 +126,7 @@ namespace QuabeLio.Booking
                 // Adding goes by distinguished name and resolves at once, so the new recipient is
                 // tied to the directory entry.
                 foreach (var res in resources.Where(res => !invitedAttendeeAddresses.Any(res.HasExchangeAddress)))
-                    using (var added = ComProxy.For<Recipient>(recipi.Proxy.Add(res.ExchangeDistinguishedName)))
+                    using (var added = ComProxy.For<Recipient>(recipients.Add(res.ExchangeDistinguishedName)))
                         added.Proxy.Resolve();
 
                 // Removal runs from the highest index down; for indexes 2 and 5, removing 5 first

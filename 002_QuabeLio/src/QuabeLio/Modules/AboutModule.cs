@@ -29,7 +29,7 @@ namespace QuabeLio.Modules
 			_updater = updater;
 			// Subscribed in the constructor, so an update result shows a notice whenever it
 			// arrives, not only after the dialog.
-			_updater.UpdateResult += HandleUpdateAvailable;
+			_updater.UpdateResult += HandleUpdateResult;
 		}
 
 		protected override InitializationResult DoInitialization()
@@ -59,7 +59,7 @@ namespace QuabeLio.Modules
 			}
 		}
 
-		private void HandleUpdateAvailable(object sender, AddInUpdateEventArgs e)
+		private void HandleUpdateResult(object sender, AddInUpdateEventArgs e)
 		{
 			// Every status other than UpdateAvailable is reported as no new version.
 			if(e.Status == AddInUpdateEventArgs.UpdateAvailable) { Notifier.Information(Localizer.Localize(Booking.Messages.NewVersionAvailable)); }

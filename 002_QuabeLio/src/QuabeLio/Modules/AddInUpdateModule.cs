@@ -27,7 +27,7 @@ namespace QuabeLio.Modules
 
         protected override InitializationResult DoInitialization()
         {
-            _updater.UpdateResult += HandleUpdateAvailable;
+            _updater.UpdateResult += HandleUpdateResult;
             return InitializationResult.OK;
         }
 
@@ -47,12 +47,12 @@ namespace QuabeLio.Modules
                         {
                             _updater.DownloadUpdate();
                         }
-                    }, null, TimeSpan.FromMilliseconds(0), TimeSpan.FromDays(1));
+                    }, null, TimeSpan.Zero, TimeSpan.FromDays(1));
                 }
             }
         }
 
-        private void HandleUpdateAvailable(object sender, AddInUpdateEventArgs e)
+        private void HandleUpdateResult(object sender, AddInUpdateEventArgs e)
         {
             // With the server option set, the timer stops after the first result even if no update
             // was found.

@@ -28,20 +28,20 @@ namespace QuabeLio.Modules
             return InitializationResult.OK;
         }
 
-        private void Inspectors_NewInspector(Inspector Inspector)
+        private void Inspectors_NewInspector(Inspector inspector)
         {
             try
             {
                 // Every item type other than appointments is released at once so the COM reference
                 // does not keep the item alive.
-                var item = Inspector.CurrentItem;
+                var item = inspector.CurrentItem;
                 if (item is AppointmentItem)
                 {
-                    ((IOutlookContext)Context).AddAppointmentItem(new VersionSpecificOutlookAppointmentItem(item as AppointmentItem, Context, true));
+                    Context.AddAppointmentItem(new VersionSpecificOutlookAppointmentItem(item as AppointmentItem, Context, true));
                 }
                 else if (item is MailItem)
                 {
-                    if (item.IsComObject()) Marshal.ReleaseComObject(item as MailItem);
+                    if (item.IsComObject()) Marshal.ReleaseComObject(item);
                 }
                 else
                 {

@@ -123,12 +123,12 @@ namespace QuabeLio.Modules
                 var index = 0;
                 // The filter compares whole days, so appointments earlier today that have already
                 // started are still included.
-                foreach (var reminder in calendar.Items.Restrict(RestrictToOnlyFutureMeetingsFilter()))
+                foreach (var calendarItem in calendar.Items.Restrict(RestrictToOnlyFutureMeetingsFilter()))
                 {
                     if (dialog.HasBeenCancelled)
                         return Enumerable.Empty<AppointmentDescriptorCreationResult>();
 
-                    var item = reminder as AppointmentItem;
+                    var item = calendarItem as AppointmentItem;
                     if (item != null)
                     {
                         var result = CreateDescriptor(item);

@@ -18,9 +18,9 @@ namespace QuabeLio.Run
         private static readonly List<TallerelAddInModule<ThisAddIn>> modules = new List<TallerelAddInModule<ThisAddIn>>();
         private static IConnectivity connectivity;
 
-        public static void Run(object addInWrapper)
+        public static void Run(BookingAddInWrapper<ThisAddIn> addInWrapper)
         {
-            var addIn = ((BookingAddInWrapper<ThisAddIn>)addInWrapper).AddIn;
+            var addIn = addInWrapper.AddIn;
             var mainThread = Thread.CurrentThread;
             var mainContext = SynchronizationContext.Current;
 

@@ -31,8 +31,7 @@ namespace QuabeLio.Services
                 {
                     var item = subMenu.AddMenuItem("resource" + resource.Id, resource.Name);
                     item.Enabled = resource.Available;
-                    var chosen = resource;
-                    item.Click += (sender, e) => { if (chosen.Available) ResourceChosen?.Invoke(this, new ResourceChosenEventArgs(chosen)); };
+                    item.Click += (sender, e) => { if (resource.Available) ResourceChosen?.Invoke(this, new ResourceChosenEventArgs(resource)); };
                 }
             }
         }
