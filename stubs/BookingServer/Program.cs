@@ -15,7 +15,7 @@ namespace BookingServer
     {
         const string Root = "/Booking.NET/";
         static readonly JsonSerializerSettings Out = new JsonSerializerSettings { DateFormatHandling = DateFormatHandling.MicrosoftDateFormat };
-        static State S;
+        static State state;
         static string dataFolder;
 
         class Reply
@@ -51,8 +51,8 @@ namespace BookingServer
                 }
             }
             dataFolder = Path.GetDirectoryName(Path.GetFullPath(seed));
-            S = JsonConvert.DeserializeObject<State>(File.ReadAllText(seed), State.In);
-            changes.ForEach(c => c(S));
+            state = JsonConvert.DeserializeObject<State>(File.ReadAllText(seed), State.In);
+            changes.ForEach(c => c(state));
 
             var listener = new HttpListener();
             listener.Prefixes.Add("http://localhost:" + port + "/");
@@ -68,7 +68,7 @@ namespace BookingServer
         static void Handle(HttpListenerContext c)
         {
             Reply r;
-            try { lock (S) r = Route(c.Request); }
+            try { lock (state) r = Route(c.Request); }
             catch (Exception e) { r = Text(e.GetType().Name + ": " + e.Message, e is JsonException || e is FormatException ? 400 : 500); }
             Console.WriteLine("{0:HH:mm:ss} {1} {2} -> {3}", DateTime.Now, c.Request.HttpMethod, c.Request.RawUrl, r.Status);
             try
@@ -90,65 +90,65 @@ namespace BookingServer
             var path = q.Url.AbsolutePath;
             bool get = q.HttpMethod == "GET", post = q.HttpMethod == "POST";
             var f = Fields(q);
-            var user = S.SessionUser(Cookie(q, State.OutlookCookie)) ?? S.SessionUser(Cookie(q, State.WebCookie));
+            var user = state.SessionUser(Cookie(q, State.OutlookCookie)) ?? state.SessionUser(Cookie(q, State.WebCookie));
             if (get && (path == "/" || path.TrimEnd('/').Equals(Root.TrimEnd('/'), StringComparison.OrdinalIgnoreCase))) return Home(user);
             if (!path.StartsWith(Root, StringComparison.OrdinalIgnoreCase)) return NotFound();
             var p = path.Substring(Root.Length).ToLowerInvariant();
             if (get && p.StartsWith("download/"))
             {
                 var name = Uri.UnescapeDataString(path.Substring(Root.Length + "download/".Length));
-                var file = Path.Combine(dataFolder, S.UpdateFile ?? "");
-                if (!name.Equals(S.UpdateFile, StringComparison.OrdinalIgnoreCase) || !File.Exists(file)) return NotFound();
+                var file = Path.Combine(dataFolder, state.UpdateFile ?? "");
+                if (!name.Equals(state.UpdateFile, StringComparison.OrdinalIgnoreCase) || !File.Exists(file)) return NotFound();
                 return new Reply { Type = "application/octet-stream", Body = File.ReadAllBytes(file) };
             }
             switch (p)
             {
                 case "outlookservice.mvc/connect":
-                    if (get) return Json(S.ConnectInfo());
+                    if (get) return Json(state.ConnectInfo());
                     break;
                 case "outlookservice.mvc/authenticate":
                     if (!post) break;
-                    var u = S.UserByDn(State.Str(f, "distinguishedName"));
+                    var u = state.UserByDn(State.Str(f, "distinguishedName"));
                     // AutomaticIdentification (2) trusts the distinguished name; Password (1) checks the password too.
-                    if (u == null || (S.AuthenticationMode != 2 && u.Password != State.Str(f, "password"))) return Text("", 401);
+                    if (u == null || (state.AuthenticationMode != 2 && u.Password != State.Str(f, "password"))) return Text("", 401);
                     return WithCookie(Text(""), State.OutlookCookie, u);
                 case "outlookservice.mvc/getuseridbydistinguishedname":
                     if (!post) break;
-                    var byDn = S.UserByDn(State.Str(f, "distinguishedName"));
+                    var byDn = state.UserByDn(State.Str(f, "distinguishedName"));
                     return Text(byDn == null ? "-1" : byDn.Id.ToString());
                 case "outlookservice.mvc/checkfornewversion":
-                    if (get) return Json(S.CheckVersion(State.Str(f, "version")));
+                    if (get) return Json(state.CheckVersion(State.Str(f, "version")));
                     break;
                 case "outlookservice.mvc/getmeetingidbyappointmentid":
                     if (!post) break;
-                    var meeting = S.MeetingByGid(State.Str(f, "appointmentId"));
+                    var meeting = state.MeetingByGid(State.Str(f, "appointmentId"));
                     return Text(meeting == null ? "-1" : meeting.Id.ToString());
                 case "outlookservice.mvc/getmeetinginfobyappointmentid":
                     if (!post) break;
-                    var info = S.MeetingByGid(State.Str(f, "appointmentId"));
-                    return Json(info == null ? null : S.Info(info));
+                    var info = state.MeetingByGid(State.Str(f, "appointmentId"));
+                    return Json(info == null ? null : state.Info(info));
                 case "outlookservice.mvc/getresourcelist":
                 case "outlookservice.mvc/getotherresourcelist":
                     if (!post) break;
                     var period = State.Get(f, "Period") ?? f;
                     var start = State.Date(State.Get(period, "Start")) ?? DateTimeOffset.Now;
-                    var except = S.MeetingByGid(State.Str(f, "appointmentId"));
-                    return Json(S.ResourceList(p.EndsWith("otherresourcelist"), start, State.Date(State.Get(period, "End")) ?? start.AddHours(1), except == null ? 0 : except.Id));
+                    var except = state.MeetingByGid(State.Str(f, "appointmentId"));
+                    return Json(state.ResourceList(p.EndsWith("otherresourcelist"), start, State.Date(State.Get(period, "End")) ?? start.AddHours(1), except == null ? 0 : except.Id));
                 case "outlookservice.mvc/synchronize":
                     if (!post) break;
-                    S.Synchronize(f);
+                    state.Synchronize(f);
                     return Text("");
                 case "outlookservice.mvc/processcalendarevent":
                     if (!post) break;
-                    S.ProcessEvent(f);
+                    state.ProcessEvent(f);
                     return Text("");
                 case "outlook.mvc/newworkflow":
                 case "outlook.mvc/editworkflow":
                     if (get || post) return Workflow(f, user, p.EndsWith("editworkflow") ? "EditWorkflow" : "NewWorkflow");
                     break;
                 case "finalization.mvc/finalized":
-                    var done = S.Meetings.FirstOrDefault(m => m.Id.ToString() == State.Str(f, "meetingId"));
-                    if (get && done != null) return Html("Booking completed", "<p>Meeting " + done.Id + " is booked.</p>" + Completion(S.Info(done)));
+                    var done = state.Meetings.FirstOrDefault(m => m.Id.ToString() == State.Str(f, "meetingId"));
+                    if (get && done != null) return Html("Booking completed", "<p>Meeting " + done.Id + " is booked.</p>" + Completion(state.Info(done)));
                     break;
                 case "account.mvc/login":
                     if (get || post) return Login(f, post);
@@ -165,7 +165,7 @@ namespace BookingServer
                     if (!string.IsNullOrEmpty(State.Str(f, "password"))) user.Password = State.Str(f, "password");
                     return Html("Settings saved", "<p>Your settings are saved.</p>" + Completion(UserInfo(user)));
                 case "debug/state":
-                    if (get) return Json(S);
+                    if (get) return Json(state);
                     break;
             }
             return NotFound();
@@ -177,7 +177,7 @@ namespace BookingServer
         {
             var descriptor = State.Get(f, "descriptor") ?? f;
             var a = Appointment.Parse(descriptor);
-            var m = S.MeetingByGid(a.Gid);
+            var m = state.MeetingByGid(a.Gid);
             if (a.Gid != null && m == null && action == "EditWorkflow") return Html("Booking", "<p>The appointment has no meeting.</p>", 404);
             if (a.Gid == null || (m == null && !a.HasPeriod)) return Html("Booking", "<p>The appointment's GlobalAppointmentId and Period are needed.</p>", 400);
             DateTimeOffset start = m == null ? a.Start.Value : m.Start, end = m == null ? a.End.Value : m.End;
@@ -186,28 +186,28 @@ namespace BookingServer
             string error = null;
             if (ids.Count > 0)
             {
-                var unknown = ids.FirstOrDefault(id => S.Resource(id) == null);
-                var busy = ids.Select(S.Resource).FirstOrDefault(r => r != null && !S.IsFree(r.Id, start, end, except));
+                var unknown = ids.FirstOrDefault(id => state.Resource(id) == null);
+                var busy = ids.Select(state.Resource).FirstOrDefault(r => r != null && !state.IsFree(r.Id, start, end, except));
                 if (unknown != 0) error = "There is no resource " + unknown + ".";
                 else if (busy != null) error = busy.Name + " is not available in this period.";
                 else
                 {
-                    m = m ?? S.AddMeeting(a, user == null ? (int?)null : user.Id);
-                    ids.ForEach(id => S.AddBooking(m, id, 1));
+                    m = m ?? state.AddMeeting(a, user?.Id);
+                    ids.ForEach(id => state.AddBooking(m, id, 1));
                     return Redirect(Root + "Finalization.mvc/Finalized?meetingId=" + m.Id);
                 }
             }
             var html = new StringBuilder(error == null ? "" : "<p class=\"error\">" + Enc(error) + "</p>");
             html.AppendFormat("<p>{0} {1:dd-MM-yyyy HH:mm} - {2:HH:mm}</p><form method=\"post\" action=\"{3}Outlook.mvc/{4}\">", Enc(a.Subject), start, end, Root, action);
             html.AppendFormat("<input type=\"hidden\" name=\"descriptor\" value=\"{0}\" />", Enc(descriptor.Type == JTokenType.String ? (string)descriptor : descriptor.ToString(Formatting.None)));
-            foreach (var r in S.Resources.Where(r => S.IsFree(r.Id, start, end, except)))
+            foreach (var r in state.Resources.Where(r => state.IsFree(r.Id, start, end, except)))
                 html.AppendFormat("<p><label><input type=\"checkbox\" name=\"resourceId\" value=\"{0}\" /> {1} ({2}, {3})</label></p>", r.Id, Enc(r.Name), Enc(r.Location), Enc(r.Category));
             return Html("Book resources", html + "<input type=\"submit\" value=\"Book\" /></form>", error == null ? 200 : 409);
         }
 
         static Reply Login(JObject f, bool post)
         {
-            var u = post ? S.FindUser(State.Str(f, "userName")) : null;
+            var u = post ? state.FindUser(State.Str(f, "userName")) : null;
             if (u != null && u.Password == State.Str(f, "password"))
             {
                 var back = State.Str(f, "returnUrl");
@@ -227,10 +227,10 @@ namespace BookingServer
             if (post && !string.IsNullOrEmpty(password))
             {
                 if (string.IsNullOrEmpty(name) || string.IsNullOrEmpty(dn)) { error = "Name and distinguished name are needed."; status = 400; }
-                else if (S.UserByDn(dn) != null) { error = "There is an account for " + dn + " already."; status = 409; }
+                else if (state.UserByDn(dn) != null) { error = "There is an account for " + dn + " already."; status = 409; }
                 else
                 {
-                    var u = S.AddUser(name, email, dn, password);
+                    var u = state.AddUser(name, email, dn, password);
                     return WithCookie(Html("Account created", "<p>Account " + u.Id + " is created.</p>" + Completion(UserInfo(u))), State.WebCookie, u);
                 }
             }
@@ -318,7 +318,7 @@ namespace BookingServer
 
         static Reply WithCookie(Reply r, string name, User u)
         {
-            r.Cookies.Add(name + "=" + S.NewSession(u) + "; path=/; HttpOnly");
+            r.Cookies.Add(name + "=" + state.NewSession(u) + "; path=/; HttpOnly");
             return r;
         }
     }

@@ -152,7 +152,7 @@ namespace BookingServer
             return Resources.Where(r => r.Other == other).Select(r => Describe(r, start, end, exceptMeetingId)).ToList();
         }
 
-        /// <summary>Object M: the meeting as Finalized's CompletionData and GetMeetingInfoByAppointmentId describe it.</summary>
+        /// <summary>The meeting as Finalized's CompletionData and GetMeetingInfoByAppointmentId describe it.</summary>
         public object Info(Meeting m)
         {
             var resources = m.Bookings.Select(b => Resource(b.ResourceId)).ToList();
@@ -197,7 +197,7 @@ namespace BookingServer
             m.EntryId = a.EntryId ?? m.EntryId;
         }
 
-        // Calendar events and synchronisation (issue 6)
+        // Calendar events and synchronisation
         static readonly string[] EventTypes = { "Added", "Modified", "Deleted", "Copy" }; // numbers as QuabeLio.Booking.EventType
 
         public void ProcessEvent(JObject e)

@@ -24,7 +24,7 @@ namespace OutlookStandIn
     /// <summary>MAPI properties by schema name; "proptag/0x..." tags, named properties, else a property of the object by name.</summary>
     public class Accessor : PropertyAccessor
     {
-        public const string Tag = "http://schemas.microsoft.com/mapi/proptag/0x";
+        public const string PropTagPrefix = "http://schemas.microsoft.com/mapi/proptag/0x";
         public const string GlobalObjectId = "http://schemas.microsoft.com/mapi/id/{6ED8DA90-450B-101B-98DA-00AA003F1305}/00030102";
         private readonly object owner;
         private readonly Dictionary<string, Func<object>> props;
@@ -50,16 +50,16 @@ namespace OutlookStandIn
         public string Id { get; }
     }
 
-    public class Tz : TimeZone
+    public class ItemTimeZone : TimeZone
     {
         public string ID { get; set; } = TimeZoneInfo.Local.Id;
     }
 
     public class Session : NameSpace, Folders, Accounts, Account
     {
-        public const string Org = "/o=Tallerel/ou=Exchange Administrative Group/cn=Recipients/cn=";
+        public const string DnPrefix = "/o=Tallerel/ou=Exchange Administrative Group/cn=Recipients/cn=";
         public const string AbPreamble = "00000000DCA740C8C042101AB4B908002B2FE1820100000000000000";
-        public readonly List<Entry> Book = new List<Entry>();
+        public readonly List<Entry> AddressBook = new List<Entry>();
         public readonly Entry Me;
         public readonly Folder Root, Calendar, Deleted, Contacts, Sent, PstRoot, PstCalendar;
         public OutlookApp App;
@@ -73,7 +73,7 @@ namespace OutlookStandIn
                 if (f[0] == "contact") { contacts.Add(new Contact { FirstName = f[3], LastName = f[4], CompanyName = f[5], Email1Address = f[6] }); continue; }
                 var e = new Entry(this, f[1], f[2], f[6]) { FirstName = f[3], LastName = f[4], CompanyName = f[5], IsRoom = f[0] == "room" };
                 e.DailyBusy.AddRange(f[7].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(r => r.Split('-').Select(TimeSpan.Parse).ToArray()));
-                Book.Add(e);
+                AddressBook.Add(e);
                 if (f[0] == "me") Me = e;
             }
             var mailbox = new StoreInfo("Mailbox - " + Me.Name, OlExchangeStoreType.olPrimaryExchangeMailbox,
@@ -86,7 +86,7 @@ namespace OutlookStandIn
             Sent = new Folder(this, mailbox, "Sent Items", OlItemType.olMailItem);
             PstRoot = new Folder(this, pst, "", OlItemType.olMailItem);
             PstCalendar = new Folder(this, pst, "Calendar", OlItemType.olAppointmentItem);
-            Contacts.List.L.AddRange(contacts);
+            Contacts.List.All.AddRange(contacts);
         }
 
         public IEnumerable<Folder> AllFolders { get { return new[] { Calendar, Deleted, Contacts, Sent, PstCalendar }; } }
@@ -94,8 +94,8 @@ namespace OutlookStandIn
         public Accounts Accounts { get { return this; } }
         Account Accounts.this[object Index] { get { return this; } }
         public string SmtpAddress { get { return Me.Smtp; } }
-        public Recipient CreateRecipient(string RecipientName) { return new Rcpt(this, RecipientName); }
-        public Recipient CurrentUser { get { return new Rcpt(this, Me.Name, Me); } }
+        public Recipient CreateRecipient(string RecipientName) { return new MailRecipient(this, RecipientName); }
+        public Recipient CurrentUser { get { return new MailRecipient(this, Me.Name, Me); } }
         public Folders Folders { get { return this; } }
         IEnumerator IEnumerable.GetEnumerator() { return new[] { Root, PstRoot }.GetEnumerator(); }
 
@@ -113,19 +113,19 @@ namespace OutlookStandIn
 
         private Entry ById(string id)
         {
-            var e = id == null ? null : Book.FirstOrDefault(b => id.Equals(b.EntryID, StringComparison.OrdinalIgnoreCase) || id.EndsWith(Hex.Of(b.DN) + "00", StringComparison.OrdinalIgnoreCase));
+            var e = id == null ? null : AddressBook.FirstOrDefault(b => id.Equals(b.EntryID, StringComparison.OrdinalIgnoreCase) || id.EndsWith(Hex.Of(b.DN) + "00", StringComparison.OrdinalIgnoreCase));
             if (e == null) throw new COMException("The operation failed. An object could not be found.", unchecked((int)0x8004010F));
             return e;
         }
 
         public AddressEntry GetAddressEntryFromID(string ID) { return ById(ID); }
-        public Recipient GetRecipientFromID(string EntryID) { var e = ById(EntryID); return new Rcpt(this, e.Name, e); }
+        public Recipient GetRecipientFromID(string EntryID) { var e = ById(EntryID); return new MailRecipient(this, e.Name, e); }
 
         /// <summary>Resolves a name as Outlook does: legacy DN, alias, display name or SMTP address in the address book, else an SMTP one-off.</summary>
         public Entry Find(string name)
         {
             name = (name ?? "").Trim();
-            var e = Book.FirstOrDefault(b => new[] { b.DN, b.Alias, b.Name, b.Smtp }.Any(n => name.Equals(n, StringComparison.OrdinalIgnoreCase)));
+            var e = AddressBook.FirstOrDefault(b => new[] { b.DN, b.Alias, b.Name, b.Smtp }.Any(n => name.Equals(n, StringComparison.OrdinalIgnoreCase)));
             return e ?? (name.Contains("@") ? new Entry(this, null, name, name) { Type = "SMTP" } : null);
         }
 
@@ -135,25 +135,25 @@ namespace OutlookStandIn
             for (var day = from.Date; day < to; day = day.AddDays(1))
                 foreach (var r in e.DailyBusy)
                     yield return Tuple.Create(day + r[0], day + r[1]);
-            foreach (var a in Calendar.List.L.OfType<Appointment>().Where(a => a.OrganizerEntry == e || a.List.L.Any(r => r.Entry != null && r.Entry.Address == e.Address)))
+            foreach (var a in Calendar.List.All.OfType<Appointment>().Where(a => a.OrganizerEntry == e || a.List.All.Any(r => r.Entry != null && r.Entry.Address == e.Address)))
                 yield return Tuple.Create(a.Start, a.End);
         }
     }
 
     public class Entry : AddressEntry, ExchangeUser
     {
-        private readonly Session s;
+        private readonly Session session;
 
-        public Entry(Session s, string alias, string name, string smtp)
+        public Entry(Session session, string alias, string name, string smtp)
         {
-            this.s = s; Alias = alias; Name = name; Smtp = smtp;
+            this.session = session; Alias = alias; Name = name; Smtp = smtp;
         }
 
         public string Alias { get; }
         public string Smtp { get; }
         public bool IsRoom { get; set; }
         public readonly List<TimeSpan[]> DailyBusy = new List<TimeSpan[]>();
-        public string DN { get { return OutlookStandIn.Session.Org + Alias; } }
+        public string DN { get { return OutlookStandIn.Session.DnPrefix + Alias; } }
         public string EntryID { get { return Type == "EX" ? OutlookStandIn.Session.AbPreamble + Hex.Of(DN) + "00" : "00000000812B1FA4BEA310199D6E00DD010F5402" + Hex.Of(Smtp); } }
         public string Name { get; set; }
         public string Type { get; set; } = "EX";
@@ -162,7 +162,7 @@ namespace OutlookStandIn
         public string LastName { get; set; }
         public string CompanyName { get; set; }
         public string PrimarySmtpAddress { get { return Smtp; } }
-        public NameSpace Session { get { return s; } }
+        public NameSpace Session { get { return session; } }
         public OlDisplayType DisplayType { get { return OlDisplayType.olUser; } }
         public ContactItem GetContact() { return null; }
         public ExchangeUser GetExchangeUser() { return Type == "EX" ? this : null; }
@@ -173,9 +173,9 @@ namespace OutlookStandIn
             {
                 return new Accessor(this, new Dictionary<string, Func<object>>
                 {
-                    { Accessor.Tag + "39FE001E", () => Smtp },
-                    { Accessor.Tag + "3003001E", () => Address },
-                    { Accessor.Tag + "0FFF0102", () => Hex.Bytes(EntryID) },
+                    { Accessor.PropTagPrefix + "39FE001E", () => Smtp },
+                    { Accessor.PropTagPrefix + "3003001E", () => Address },
+                    { Accessor.PropTagPrefix + "0FFF0102", () => Hex.Bytes(EntryID) },
                 });
             }
         }
@@ -184,7 +184,7 @@ namespace OutlookStandIn
         public string GetFreeBusy(DateTime Start, int MinPerChar, object CompleteFormat)
         {
             var end = Start.AddDays(30);
-            var busy = s.BusyPeriods(this, Start, end).ToList();
+            var busy = session.BusyPeriods(this, Start, end).ToList();
             var sb = new StringBuilder();
             for (var t = Start; t < end; t = t.AddMinutes(MinPerChar))
             {
@@ -195,12 +195,12 @@ namespace OutlookStandIn
         }
     }
 
-    public class Rcpt : Recipient
+    public class MailRecipient : Recipient
     {
-        private readonly Session s;
+        private readonly Session session;
         private readonly string name;
 
-        public Rcpt(Session s, string name, Entry entry = null) { this.s = s; this.name = name; Entry = entry; }
+        public MailRecipient(Session session, string name, Entry entry = null) { this.session = session; this.name = name; Entry = entry; }
 
         public Entry Entry { get; private set; }
         public string Address { get { return Entry?.Address; } }
@@ -209,7 +209,7 @@ namespace OutlookStandIn
         public OlResponseStatus MeetingResponseStatus { get; set; }
         public string Name { get { return Entry?.Name ?? name; } }
         public PropertyAccessor PropertyAccessor { get { return Entry != null ? Entry.PropertyAccessor : new Accessor(this, new Dictionary<string, Func<object>>()); } }
-        public bool Resolve() { Entry = Entry ?? s.Find(name); return Entry != null; }
+        public bool Resolve() { Entry = Entry ?? session.Find(name); return Entry != null; }
         public bool Resolved { get { return Entry != null; } }
         public bool Sendable { get { return true; } }
         public OlTrackingStatus TrackingStatus { get; set; }
@@ -217,26 +217,26 @@ namespace OutlookStandIn
 
     public class RecipientList : Recipients, IEnumerable
     {
-        private readonly Session s;
-        public readonly List<Rcpt> L = new List<Rcpt>();
+        private readonly Session session;
+        public readonly List<MailRecipient> All = new List<MailRecipient>();
 
-        public RecipientList(Session s) { this.s = s; }
+        public RecipientList(Session session) { this.session = session; }
 
-        public Recipient Add(string Name) { var r = new Rcpt(s, Name); L.Add(r); return r; }
-        public int Count { get { return L.Count; } }
-        public void Remove(int Index) { L.RemoveAt(Index - 1); }
-        public Recipient this[object Index] { get { return Index is int ? L[(int)Index - 1] : L.First(r => r.Name == (string)Index); } }
-        public IEnumerator GetEnumerator() { return L.GetEnumerator(); }
+        public Recipient Add(string Name) { var r = new MailRecipient(session, Name); All.Add(r); return r; }
+        public int Count { get { return All.Count; } }
+        public void Remove(int Index) { All.RemoveAt(Index - 1); }
+        public Recipient this[object Index] { get { return Index is int ? All[(int)Index - 1] : All.First(r => r.Name == (string)Index); } }
+        public IEnumerator GetEnumerator() { return All.GetEnumerator(); }
     }
 
     public class Folder : MAPIFolder
     {
-        private readonly Session s;
+        private readonly Session session;
         private readonly StoreInfo store;
 
-        public Folder(Session s, StoreInfo store, string name, OlItemType type)
+        public Folder(Session session, StoreInfo store, string name, OlItemType type)
         {
-            this.s = s; this.store = store; Name = name; DefaultItemType = type;
+            this.session = session; this.store = store; Name = name; DefaultItemType = type;
             List = new ItemList(this);
         }
 
@@ -249,7 +249,7 @@ namespace OutlookStandIn
         public object MAPIOBJECT { get { return this; } }
         public Store Store { get { return store; } }
         public string StoreID { get { return store.Id; } }
-        public PropertyAccessor PropertyAccessor { get { return new Accessor(this, new Dictionary<string, Func<object>> { { Accessor.Tag + "0FFB0102", () => Hex.Bytes(StoreID) } }); } }
+        public PropertyAccessor PropertyAccessor { get { return new Accessor(this, new Dictionary<string, Func<object>> { { Accessor.PropTagPrefix + "0FFB0102", () => Hex.Bytes(StoreID) } }); } }
         public event MAPIFolderEvents_12_BeforeItemMoveEventHandler BeforeItemMove;
 
         public bool RaiseBeforeItemMove(object item, MAPIFolder moveTo)
@@ -265,7 +265,7 @@ namespace OutlookStandIn
     public class ItemList : Items
     {
         private readonly Folder folder;
-        public readonly List<object> L = new List<object>();
+        public readonly List<object> All = new List<object>();
 
         public ItemList(Folder folder) { this.folder = folder; }
 
@@ -274,7 +274,7 @@ namespace OutlookStandIn
 
         public void Add(object item)
         {
-            L.Add(item);
+            All.Add(item);
             var a = item as Appointment;
             if (a != null && a.Folder != folder)
             {
@@ -296,7 +296,7 @@ namespace OutlookStandIn
         public Items Restrict(string Filter)
         {
             var restricted = new ItemList(folder);
-            restricted.L.AddRange(Match(Filter));
+            restricted.All.AddRange(Match(Filter));
             return restricted;
         }
 
@@ -306,7 +306,7 @@ namespace OutlookStandIn
             if (!m.Success) throw new COMException("Cannot parse condition. Error at \"" + filter + "\".");
             var op = m.Groups[2].Value;
             var text = m.Groups[3].Value.Replace("''", "'");
-            return L.ToList().Where(item =>
+            return All.ToList().Where(item =>
             {
                 var value = item.GetType().GetProperty(m.Groups[1].Value)?.GetValue(item);
                 if (value == null) return false;
@@ -315,18 +315,18 @@ namespace OutlookStandIn
             });
         }
 
-        public IEnumerator GetEnumerator() { return L.ToList().GetEnumerator(); }
+        public IEnumerator GetEnumerator() { return All.ToList().GetEnumerator(); }
     }
 
     public class Appointment : AppointmentItem
     {
-        private readonly Session s;
+        private readonly Session session;
 
-        public Appointment(Session s)
+        public Appointment(Session session)
         {
-            this.s = s;
-            List = new RecipientList(s);
-            OrganizerEntry = s.Me;
+            this.session = session;
+            List = new RecipientList(session);
+            OrganizerEntry = session.Me;
             var created = DateTime.Now;
             CreationTime = LastModificationTime = created;
             // The Outlook layout: class id, year/month/day 0, creation time, reserved, then 16 bytes of data.
@@ -352,12 +352,12 @@ namespace OutlookStandIn
         public string Organizer { get { return OrganizerEntry.Name; } }
         public readonly RecipientList List;
         public Recipients Recipients { get { return List; } }
-        public object Parent { get { return Folder ?? s.Calendar; } }
-        public NameSpace Session { get { return s; } }
+        public object Parent { get { return Folder ?? session.Calendar; } }
+        public NameSpace Session { get { return session; } }
         public string TimeZoneId { get; set; } = TimeZoneInfo.Local.Id;
-        public TimeZone StartTimeZone { get { return new Tz { ID = TimeZoneId }; } }
-        public TimeZone EndTimeZone { get { return new Tz { ID = TimeZoneId }; } }
-        public Inspector GetInspector { get { return s.App.InspectorFor(this); } }
+        public TimeZone StartTimeZone { get { return new ItemTimeZone { ID = TimeZoneId }; } }
+        public TimeZone EndTimeZone { get { return new ItemTimeZone { ID = TimeZoneId }; } }
+        public Inspector GetInspector { get { return session.App.InspectorFor(this); } }
 
         public PropertyAccessor PropertyAccessor
         {
@@ -365,10 +365,10 @@ namespace OutlookStandIn
             {
                 return new Accessor(this, new Dictionary<string, Func<object>>
                 {
-                    { Accessor.Tag + "00410102", () => Hex.Bytes(OrganizerEntry.EntryID) },
-                    { Accessor.Tag + "0FF40003", () => 0x7 }, // PR_ACCESS: modify, read, delete
-                    { Accessor.Tag + "0FFF0102", () => EntryID == null ? null : Hex.Bytes(EntryID) },
-                    { Accessor.Tag + "0FFB0102", () => Hex.Bytes(((MAPIFolder)Parent).StoreID) },
+                    { Accessor.PropTagPrefix + "00410102", () => Hex.Bytes(OrganizerEntry.EntryID) },
+                    { Accessor.PropTagPrefix + "0FF40003", () => 0x7 }, // PR_ACCESS: modify, read, delete
+                    { Accessor.PropTagPrefix + "0FFF0102", () => EntryID == null ? null : Hex.Bytes(EntryID) },
+                    { Accessor.PropTagPrefix + "0FFB0102", () => Hex.Bytes(((MAPIFolder)Parent).StoreID) },
                     { Accessor.GlobalObjectId, () => Hex.Bytes(GlobalAppointmentID) },
                 });
             }
@@ -386,14 +386,14 @@ namespace OutlookStandIn
 
         public Appointment Copy()
         {
-            var copy = new Appointment(s) { Subject = Subject, Start = Start, End = End, Location = Location, Body = Body, MeetingStatus = MeetingStatus, OrganizerEntry = OrganizerEntry };
-            foreach (var r in List.L) copy.List.L.Add(new Rcpt(s, r.Name, r.Entry));
+            var copy = new Appointment(session) { Subject = Subject, Start = Start, End = End, Location = Location, Body = Body, MeetingStatus = MeetingStatus, OrganizerEntry = OrganizerEntry };
+            foreach (var r in List.All) copy.List.All.Add(new MailRecipient(session, r.Name, r.Entry));
             return copy;
         }
 
         public override string ToString()
         {
-            return string.Format("{0} | {1:yyyy-MM-dd HH:mm} - {2:HH:mm} | {3} | {4}", Subject, Start, End, Location, string.Join("; ", List.L.Select(r => r.Name + (r.Resolved ? "" : " (unresolved)"))));
+            return string.Format("{0} | {1:yyyy-MM-dd HH:mm} - {2:HH:mm} | {3} | {4}", Subject, Start, End, Location, string.Join("; ", List.All.Select(r => r.Name + (r.Resolved ? "" : " (unresolved)"))));
         }
     }
 
@@ -407,10 +407,10 @@ namespace OutlookStandIn
 
     public class Mail : MailItem, Attachments
     {
-        private readonly Session s;
+        private readonly Session session;
         public readonly List<Tuple<string, long>> Files = new List<Tuple<string, long>>();
 
-        public Mail(Session s) { this.s = s; }
+        public Mail(Session session) { this.session = session; }
 
         public string To { get; set; }
         public string Subject { get; set; }
@@ -422,17 +422,17 @@ namespace OutlookStandIn
         {
             var path = (string)Source;
             Files.Add(Tuple.Create(DisplayName as string ?? Path.GetFileName(path), new FileInfo(path).Length));
-            return new Att();
+            return new AddedAttachment();
         }
 
-        private class Att : Attachment { }
+        private class AddedAttachment : Attachment { }
 
         IEnumerator IEnumerable.GetEnumerator() { return Files.GetEnumerator(); }
 
         public void Send()
         {
             Program.Say("mail sent to " + To + ": " + Subject);
-            s.Sent.List.Add(this);
+            session.Sent.List.Add(this);
         }
 
         public override string ToString()

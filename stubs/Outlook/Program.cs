@@ -22,7 +22,7 @@ namespace OutlookStandIn
         private static OutlookApp app;
         private static IEntryPoint addIn;
         private static Control ui;
-        private static Sel clipboard;
+        private static ItemSelection clipboard;
         private static WaitHandle pending;
         private static bool quitting;
         private static readonly HashSet<Form> announced = new HashSet<Form>();
@@ -200,7 +200,7 @@ namespace OutlookStandIn
 
         public static void Shutdown()
         {
-            foreach (var i in app.InspectorList.L.ToList()) CloseInspector(i);
+            foreach (var i in app.InspectorList.All.ToList()) CloseInspector(i);
             if (addIn != null) addIn.OnShutdown();
             addIn = null;
             Say("add-in shut down");
@@ -229,11 +229,11 @@ namespace OutlookStandIn
                 case "menu": Menu(); break;
                 case "click": Click(arg); break;
                 case "new": New(arg); break;
-                case "receive": New(arg, a => { a.MeetingStatus = OlMeetingStatus.olMeetingReceived; a.OrganizerEntry = app.S.Find("Bo Lind"); }); break;
+                case "receive": New(arg, a => { a.MeetingStatus = OlMeetingStatus.olMeetingReceived; a.OrganizerEntry = app.Mailbox.Find("Bo Lind"); }); break;
                 case "import": New(arg, a => a.GlobalAppointmentID = a.GlobalAppointmentID.Substring(0, 80) + "7643616C2D55696401000000" + Hex.Of(Guid.NewGuid().ToString()) + "00"); break;
                 case "change": Change(arg); break;
                 case "delete": Delete(arg); break;
-                case "copy": clipboard = new Sel(new object[] { Item(arg) }); Say("copied #" + arg); break;
+                case "copy": clipboard = new ItemSelection(new object[] { Item(arg) }); Say("copied #" + arg); break;
                 case "paste": Paste(); break;
                 case "calendar": ListCalendar(); break;
                 case "folder": SwitchFolder(arg); break;
@@ -246,7 +246,7 @@ namespace OutlookStandIn
                 case "send": Send(); break;
                 case "invite": Invite(arg); break;
                 case "close": CloseInspector(Current()); break;
-                case "sent": foreach (var m in app.S.Sent.List.L.OfType<Mail>()) Say(m.ToString()); break;
+                case "sent": foreach (var m in app.Mailbox.Sent.List.All.OfType<Mail>()) Say(m.ToString()); break;
                 case "open-explorer": app.OpenExplorer(); break;
                 default: Say(Help); break;
             }
@@ -254,16 +254,16 @@ namespace OutlookStandIn
 
         // Explorer menu bar
 
-        private static Win Explorer() { return app.Active ?? throw new Refusal("no explorer is open"); }
+        private static ExplorerWindow Explorer() { return app.Active ?? throw new Refusal("no explorer is open"); }
 
         private static void Menu()
         {
-            var popups = Explorer().MenuBar.Items.L.OfType<Popup>().Where(p => p.Tag != null).ToList();
+            var popups = Explorer().MenuBar.Items.All.OfType<Popup>().Where(p => p.Tag != null).ToList();
             if (popups.Count == 0) Say("the add-in has no menu");
             foreach (var p in popups)
             {
                 Say("menu " + p.Text + " [" + p.Tag + "]");
-                foreach (var c in p.Items.L) Say("  " + c.Text + " [" + c.Tag + "] " + State(c.Visible, c.Enabled));
+                foreach (var c in p.Items.All) Say("  " + c.Text + " [" + c.Tag + "] " + State(c.Visible, c.Enabled));
             }
         }
 
@@ -272,7 +272,7 @@ namespace OutlookStandIn
         private static void Click(string what)
         {
             var bar = Explorer().MenuBar;
-            var b = bar.All(bar.Items.L, true).OfType<Btn>().FirstOrDefault(c => what.Equals(c.Text, StringComparison.OrdinalIgnoreCase) || what.Equals(c.Tag, StringComparison.OrdinalIgnoreCase));
+            var b = bar.All(bar.Items.All, true).OfType<BarButton>().FirstOrDefault(c => what.Equals(c.Text, StringComparison.OrdinalIgnoreCase) || what.Equals(c.Tag, StringComparison.OrdinalIgnoreCase));
             if (b == null) Say("no menu item " + what);
             else if (!b.Visible || !b.Enabled) Say(b.Text + " is " + State(b.Visible, b.Enabled) + ": not clicked");
             else b.PerformClick();
@@ -283,13 +283,13 @@ namespace OutlookStandIn
         private static Folder Calendar()
         {
             var f = app.Active?.CurrentFolder as Folder;
-            return f != null && f.DefaultItemType == OlItemType.olAppointmentItem ? f : app.S.Calendar;
+            return f != null && f.DefaultItemType == OlItemType.olAppointmentItem ? f : app.Mailbox.Calendar;
         }
 
         private static Appointment Item(string index)
         {
             int n;
-            var items = Calendar().List.L.OfType<Appointment>().ToList();
+            var items = Calendar().List.All.OfType<Appointment>().ToList();
             if (!int.TryParse(index, out n) || n < 1 || n > items.Count) throw new Refusal("no appointment #" + index + " in " + Calendar().FolderPath);
             return items[n - 1];
         }
@@ -301,7 +301,7 @@ namespace OutlookStandIn
         {
             var f = arg.Split('|');
             if (f.Length < 3) throw new Refusal("new <subject>|<start yyyy-MM-dd HH:mm>|<end>|<location>");
-            var a = new Appointment(app.S) { Subject = f[0].Trim(), Start = Time(f[1]), End = Time(f[2]), Location = f.Length > 3 ? f[3].Trim() : "", Saved = true };
+            var a = new Appointment(app.Mailbox) { Subject = f[0].Trim(), Start = Time(f[1]), End = Time(f[2]), Location = f.Length > 3 ? f[3].Trim() : "", Saved = true };
             kind?.Invoke(a);
             Say("adding to " + Calendar().FolderPath + ": " + a);
             Calendar().List.Add(a);
@@ -333,10 +333,10 @@ namespace OutlookStandIn
         {
             var a = Item(index);
             var from = a.Folder;
-            if (!from.RaiseBeforeItemMove(a, app.S.Deleted)) { Say("delete cancelled by the add-in"); return; }
-            from.List.L.Remove(a);
+            if (!from.RaiseBeforeItemMove(a, app.Mailbox.Deleted)) { Say("delete cancelled by the add-in"); return; }
+            from.List.All.Remove(a);
             Say("moving to Deleted Items: " + a);
-            app.S.Deleted.List.Add(a);
+            app.Mailbox.Deleted.List.Add(a);
         }
 
         private static void Paste()
@@ -344,7 +344,7 @@ namespace OutlookStandIn
             if (clipboard == null) { Say("nothing copied"); return; }
             var target = Calendar();
             if (!Explorer().Paste(clipboard, target)) { Say("paste cancelled by the add-in"); return; }
-            foreach (var a in clipboard.L.OfType<Appointment>())
+            foreach (var a in clipboard.All.OfType<Appointment>())
             {
                 var copy = a.Copy();
                 Say("pasting into " + target.FolderPath + ": " + copy);
@@ -354,37 +354,37 @@ namespace OutlookStandIn
 
         private static void ListCalendar()
         {
-            var items = Calendar().List.L.OfType<Appointment>().ToList();
+            var items = Calendar().List.All.OfType<Appointment>().ToList();
             Say(Calendar().FolderPath + ": " + items.Count + " item(s)");
             for (var i = 0; i < items.Count; i++) Say("  #" + (i + 1) + " " + items[i]);
         }
 
         private static void SwitchFolder(string path)
         {
-            var f = app.S.AllFolders.FirstOrDefault(x => x.FolderPath.EndsWith(path, StringComparison.OrdinalIgnoreCase));
-            if (f == null) Say("folders: " + string.Join(", ", app.S.AllFolders.Select(x => x.FolderPath)));
+            var f = app.Mailbox.AllFolders.FirstOrDefault(x => x.FolderPath.EndsWith(path, StringComparison.OrdinalIgnoreCase));
+            if (f == null) Say("folders: " + string.Join(", ", app.Mailbox.AllFolders.Select(x => x.FolderPath)));
             else if (Explorer().SwitchTo(f)) Say("explorer shows " + f.FolderPath);
             else Say("folder switch cancelled by the add-in");
         }
 
         // Inspector and its ribbon
 
-        private static Insp Current() { return app.InspectorList.L.LastOrDefault() ?? throw new Refusal("no inspector is open"); }
+        private static InspectorWindow Current() { return app.InspectorList.All.LastOrDefault() ?? throw new Refusal("no inspector is open"); }
 
         private static void OpenInspector(string index)
         {
             var a = Item(index);
-            var open = app.InspectorList.L.FirstOrDefault(x => x.CurrentItem == a);
+            var open = app.InspectorList.All.FirstOrDefault(x => x.CurrentItem == a);
             if (open != null)
             {
-                app.InspectorList.L.Remove(open);
-                app.InspectorList.L.Add(open);
+                app.InspectorList.All.Remove(open);
+                app.InspectorList.All.Add(open);
                 Say("inspector on " + a.Subject + " is already open");
                 open.RaiseActivate();
                 return;
             }
-            var i = new Insp(a);
-            app.InspectorList.L.Add(i);
+            var i = new InspectorWindow(a);
+            app.InspectorList.All.Add(i);
             Say("inspector opened on " + a.Subject);
             app.InspectorList.Raise(i);
             foreach (var type in typeof(ThisAddIn).Assembly.GetTypes().Where(t => typeof(RibbonBase).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null))
@@ -398,7 +398,7 @@ namespace OutlookStandIn
             i.RaiseActivate();
         }
 
-        private static IEnumerable<HostRibbonGroup> Groups(Insp i)
+        private static IEnumerable<HostRibbonGroup> Groups(InspectorWindow i)
         {
             return i.Ribbons.SelectMany(r => r.Tabs).SelectMany(t => t.Groups).OfType<HostRibbonGroup>();
         }
@@ -412,8 +412,7 @@ namespace OutlookStandIn
 
         private static void ListRibbon()
         {
-            var i = Current();
-            foreach (var tab in i.Ribbons.SelectMany(r => r.Tabs))
+            foreach (var tab in Current().Ribbons.SelectMany(r => r.Tabs))
             {
                 Say("tab " + tab.Label);
                 foreach (var g in tab.Groups)
@@ -475,14 +474,14 @@ namespace OutlookStandIn
             a.Saved = true;
             a.LastModificationTime = DateTime.Now;
             Say("saved: " + a);
-            if (a.Folder == null) app.S.Calendar.List.Add(a);
+            if (a.Folder == null) app.Mailbox.Calendar.List.Add(a);
             else a.Folder.List.Changed(a);
         }
 
         private static void Invite(string name)
         {
             var a = (Appointment)Current().CurrentItem;
-            var r = (Rcpt)a.Recipients.Add(name);
+            var r = (MailRecipient)a.Recipients.Add(name);
             Say(r.Resolve() ? "attendee " + r.Name + " <" + r.Address + ">" : "attendee " + name + " (not resolved)");
             a.RaisePropertyChange("RequiredAttendees");
         }
@@ -493,21 +492,21 @@ namespace OutlookStandIn
             var i = Current();
             var a = (Appointment)i.CurrentItem;
             if (a.List.Count == 0) throw new Refusal("the appointment has no attendees to send to");
-            var unknown = a.List.L.Where(r => !r.Resolve()).Select(r => r.Name).ToList();
+            var unknown = a.List.All.Where(r => !r.Resolve()).Select(r => r.Name).ToList();
             if (unknown.Count > 0) throw new Refusal("Outlook does not recognize: " + string.Join("; ", unknown));
             if (!a.RaiseSend()) { Say("send cancelled by the add-in"); return; }
             a.MeetingStatus = OlMeetingStatus.olMeeting;
-            foreach (var r in a.List.L)
+            foreach (var r in a.List.All)
             {
                 r.TrackingStatus = OlTrackingStatus.olTrackingDelivered;
                 if (r.Entry.IsRoom) r.MeetingResponseStatus = OlResponseStatus.olResponseAccepted;
             }
-            Say("meeting request sent to " + string.Join("; ", a.List.L.Select(r => r.Name)));
+            Say("meeting request sent to " + string.Join("; ", a.List.All.Select(r => r.Name)));
             Save();
             CloseInspector(i);
         }
 
-        private static void CloseInspector(Insp i)
+        private static void CloseInspector(InspectorWindow i)
         {
             var a = i.CurrentItem as Appointment;
             if (a != null && !a.RaiseClose()) { Say("close cancelled by the add-in"); return; }
@@ -519,7 +518,7 @@ namespace OutlookStandIn
                 r.PerformClose();
                 r.Dispose();
             }
-            app.InspectorList.L.Remove(i);
+            app.InspectorList.All.Remove(i);
             Say("inspector closed");
         }
     }

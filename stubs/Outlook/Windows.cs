@@ -11,31 +11,31 @@ namespace OutlookStandIn
 {
     public class OutlookApp : Application, LanguageSettings
     {
-        public readonly Session S;
+        public readonly Session Mailbox;
         public readonly ExplorerList ExplorerList = new ExplorerList();
         public readonly InspectorList InspectorList = new InspectorList();
-        public Win Active;
+        public ExplorerWindow Active;
 
-        public OutlookApp(Session s) { S = s; s.App = this; }
+        public OutlookApp(Session s) { Mailbox = s; s.App = this; }
 
         public Explorer ActiveExplorer() { return Active; }
         public Explorers Explorers { get { return ExplorerList; } }
         public Inspectors Inspectors { get { return InspectorList; } }
         public LanguageSettings LanguageSettings { get { return this; } }
         int LanguageSettings.this[MsoAppLanguageID Id] { get { return 1033; } }
-        public NameSpace Session { get { return S; } }
+        public NameSpace Session { get { return Mailbox; } }
 
         public object CreateItem(OlItemType ItemType)
         {
-            if (ItemType == OlItemType.olMailItem) return new Mail(S);
-            if (ItemType == OlItemType.olAppointmentItem) return new Appointment(S);
+            if (ItemType == OlItemType.olMailItem) return new Mail(Mailbox);
+            if (ItemType == OlItemType.olAppointmentItem) return new Appointment(Mailbox);
             throw new COMException("Cannot create an item of type " + ItemType);
         }
 
-        public Win OpenExplorer()
+        public ExplorerWindow OpenExplorer()
         {
-            var w = new Win(this);
-            ExplorerList.L.Add(w);
+            var w = new ExplorerWindow(this);
+            ExplorerList.All.Add(w);
             Active = w;
             Program.Say("explorer opened on " + w.CurrentFolder.FolderPath);
             ExplorerList.Raise(w);
@@ -44,45 +44,45 @@ namespace OutlookStandIn
 
         public Inspector InspectorFor(Appointment item)
         {
-            return InspectorList.L.FirstOrDefault(i => i.CurrentItem == item) ?? new Insp(item);
+            return InspectorList.All.FirstOrDefault(i => i.CurrentItem == item) ?? new InspectorWindow(item);
         }
     }
 
     public class ExplorerList : Explorers
     {
-        public readonly List<Win> L = new List<Win>();
-        public int Count { get { return L.Count; } }
-        public Explorer this[object Index] { get { return L[(int)Index - 1]; } }
+        public readonly List<ExplorerWindow> All = new List<ExplorerWindow>();
+        public int Count { get { return All.Count; } }
+        public Explorer this[object Index] { get { return All[(int)Index - 1]; } }
         public event ExplorersEvents_NewExplorerEventHandler NewExplorer;
 
-        public void Raise(Win w) { Program.Event("Explorers.NewExplorer"); NewExplorer?.Invoke(w); }
+        public void Raise(ExplorerWindow w) { Program.Event("Explorers.NewExplorer"); NewExplorer?.Invoke(w); }
     }
 
     public class InspectorList : Inspectors
     {
-        public readonly List<Insp> L = new List<Insp>();
+        public readonly List<InspectorWindow> All = new List<InspectorWindow>();
         public event InspectorsEvents_NewInspectorEventHandler NewInspector;
 
-        public void Raise(Insp i) { Program.Event("Inspectors.NewInspector"); NewInspector?.Invoke(i); }
+        public void Raise(InspectorWindow i) { Program.Event("Inspectors.NewInspector"); NewInspector?.Invoke(i); }
     }
 
-    public class Win : Explorer, CommandBars
+    public class ExplorerWindow : Explorer, CommandBars
     {
         private readonly OutlookApp app;
         public readonly Bar MenuBar = new Bar();
 
-        public Win(OutlookApp app)
+        public ExplorerWindow(OutlookApp app)
         {
             this.app = app;
-            CurrentFolder = app.S.Calendar;
+            CurrentFolder = app.Mailbox.Calendar;
             foreach (var caption in new[] { "&File", "&Edit", "&View", "&Go", "&Tools", "&Actions", "&Help" })
-                ((Ctl)MenuBar.Controls.Add(MsoControlType.msoControlPopup)).Caption = caption;
+                ((BarControl)MenuBar.Controls.Add(MsoControlType.msoControlPopup)).Caption = caption;
         }
 
         public MAPIFolder CurrentFolder { get; private set; }
         public CommandBars CommandBars { get { return this; } }
         public CommandBar ActiveMenuBar { get { return MenuBar; } }
-        public NameSpace Session { get { return app.S; } }
+        public NameSpace Session { get { return app.Mailbox; } }
         public void Activate() { app.Active = this; }
         public event ExplorerEvents_10_BeforeFolderSwitchEventHandler BeforeFolderSwitch;
         public event ExplorerEvents_10_BeforeItemPasteEventHandler BeforeItemPaste;
@@ -105,17 +105,17 @@ namespace OutlookStandIn
         }
     }
 
-    public class Sel : Selection
+    public class ItemSelection : Selection
     {
-        public readonly List<object> L;
-        public Sel(IEnumerable<object> items) { L = items.ToList(); }
-        public int Count { get { return L.Count; } }
-        public object this[object Index] { get { return L[(int)Index - 1]; } }
+        public readonly List<object> All;
+        public ItemSelection(IEnumerable<object> items) { All = items.ToList(); }
+        public int Count { get { return All.Count; } }
+        public object this[object Index] { get { return All[(int)Index - 1]; } }
     }
 
-    public class Insp : Inspector
+    public class InspectorWindow : Inspector
     {
-        public Insp(object item) { CurrentItem = item; }
+        public InspectorWindow(object item) { CurrentItem = item; }
 
         public object CurrentItem { get; }
         public readonly List<RibbonBase> Ribbons = new List<RibbonBase>();
@@ -128,24 +128,24 @@ namespace OutlookStandIn
         public void RaiseClose() { Program.Event("Inspector.Close"); Close?.Invoke(); }
     }
 
-    public class Ctl : CommandBarControl
+    public class BarControl : CommandBarControl
     {
         public string Caption { get; set; }
         public string Tag { get; set; }
         public bool Visible { get; set; } = true;
         public bool Enabled { get; set; } = true;
-        public virtual IEnumerable<Ctl> Children { get { return Enumerable.Empty<Ctl>(); } }
+        public virtual IEnumerable<BarControl> Children { get { return Enumerable.Empty<BarControl>(); } }
         public string Text { get { return (Caption ?? "").Replace("&", ""); } }
     }
 
-    public class Popup : Ctl, CommandBarPopup
+    public class Popup : BarControl, CommandBarPopup
     {
-        public readonly Ctls Items = new Ctls();
+        public readonly BarControls Items = new BarControls();
         public CommandBarControls Controls { get { return Items; } }
-        public override IEnumerable<Ctl> Children { get { return Items.L; } }
+        public override IEnumerable<BarControl> Children { get { return Items.All; } }
     }
 
-    public class Btn : Ctl, CommandBarButton
+    public class BarButton : BarControl, CommandBarButton
     {
         public stdole.IPictureDisp Picture { get; set; }
         public stdole.IPictureDisp Mask { get; set; }
@@ -154,27 +154,27 @@ namespace OutlookStandIn
         public void PerformClick() { var cancel = false; Program.Event("CommandBarButton.Click " + Text); Click?.Invoke(this, ref cancel); }
     }
 
-    public class Ctls : CommandBarControls
+    public class BarControls : CommandBarControls
     {
-        public readonly List<Ctl> L = new List<Ctl>();
-        public int Count { get { return L.Count; } }
-        public IEnumerator GetEnumerator() { return L.GetEnumerator(); }
+        public readonly List<BarControl> All = new List<BarControl>();
+        public int Count { get { return All.Count; } }
+        public IEnumerator GetEnumerator() { return All.GetEnumerator(); }
 
         /// <summary>Type popup or button (the default); Before is the 1-based position to insert at.</summary>
         public CommandBarControl Add(object Type = null, object Id = null, object Parameter = null, object Before = null, object Temporary = null)
         {
-            Ctl c = Type is MsoControlType && (MsoControlType)Type == MsoControlType.msoControlPopup ? (Ctl)new Popup() : new Btn();
-            if (Before is int && (int)Before >= 1 && (int)Before <= L.Count) L.Insert((int)Before - 1, c); else L.Add(c);
+            BarControl c = Type is MsoControlType && (MsoControlType)Type == MsoControlType.msoControlPopup ? (BarControl)new Popup() : new BarButton();
+            if (Before is int && (int)Before >= 1 && (int)Before <= All.Count) All.Insert((int)Before - 1, c); else All.Add(c);
             return c;
         }
     }
 
     public class Bar : CommandBar
     {
-        public readonly Ctls Items = new Ctls();
+        public readonly BarControls Items = new BarControls();
         public CommandBarControls Controls { get { return Items; } }
 
-        public IEnumerable<Ctl> All(IEnumerable<Ctl> controls, bool recursive)
+        public IEnumerable<BarControl> All(IEnumerable<BarControl> controls, bool recursive)
         {
             foreach (var c in controls)
             {
@@ -185,7 +185,7 @@ namespace OutlookStandIn
 
         public CommandBarControl FindControl(object Type, object Id, object Tag, object Visible, object Recursive)
         {
-            return All(Items.L, Recursive is bool && (bool)Recursive).FirstOrDefault(c =>
+            return All(Items.All, Recursive is bool && (bool)Recursive).FirstOrDefault(c =>
                 (!(Type is MsoControlType) || ((MsoControlType)Type == MsoControlType.msoControlPopup) == (c is Popup))
                 && (!(Tag is string) || (string)Tag == c.Tag)
                 && (!(Visible is bool) || !(bool)Visible || c.Visible));

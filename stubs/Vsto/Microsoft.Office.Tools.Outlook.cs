@@ -74,14 +74,12 @@ namespace Microsoft.Office.Tools.Outlook
 
         protected virtual void OnStartup()
         {
-            var handler = Startup;
-            if (handler != null) handler(this, EventArgs.Empty);
+            Startup?.Invoke(this, EventArgs.Empty);
         }
 
         protected virtual void OnShutdown()
         {
-            var handler = Shutdown;
-            if (handler != null) handler(this, EventArgs.Empty);
+            Shutdown?.Invoke(this, EventArgs.Empty);
         }
 
         public event EventHandler Shutdown;

@@ -18,10 +18,10 @@ using Xunit;
 
 namespace QuabeLio.Tests
 {
-    /// <summary>Issue 6: a server per test; Outlook as a process, or its mailbox here.</summary>
+    /// <summary>A server per test; Outlook as a process, or its mailbox here.</summary>
     public class CalendarTests : IDisposable
     {
-        private const string Dn = Session.Org + "aberg";
+        private const string Dn = Session.DnPrefix + "aberg";
         private readonly string home = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         private readonly int port = 20000 + Math.Abs(Guid.NewGuid().GetHashCode() % 10000); // below the ephemeral ports
         private Process server;
@@ -144,8 +144,8 @@ namespace QuabeLio.Tests
 
         private Appointment Add(string subject, OlMeetingStatus status = OlMeetingStatus.olNonMeeting, Folder calendar = null)
         {
-            var a = new Appointment(app.S) { Subject = subject, Start = DateTime.Today.AddDays(3), End = DateTime.Today.AddDays(3).AddHours(1), MeetingStatus = status };
-            (calendar ?? app.S.Calendar).List.Add(a);
+            var a = new Appointment(app.Mailbox) { Subject = subject, Start = DateTime.Today.AddDays(3), End = DateTime.Today.AddDays(3).AddHours(1), MeetingStatus = status };
+            (calendar ?? app.Mailbox.Calendar).List.Add(a);
             return a;
         }
 
@@ -154,13 +154,13 @@ namespace QuabeLio.Tests
         {
             var events = Monitor();
             Add("Invitation", OlMeetingStatus.olMeetingReceived);
-            app.Active.SwitchTo(app.S.PstCalendar);
-            Add("Personal", calendar: app.S.PstCalendar);
+            app.Active.SwitchTo(app.Mailbox.PstCalendar);
+            Add("Personal", calendar: app.Mailbox.PstCalendar);
             var first = Add("First");
             var second = Add("Second");
-            app.Active.Paste(new Sel(new object[] { first, second }), app.S.Calendar);
-            app.S.Calendar.List.Add(first.Copy());
-            app.S.Calendar.List.Add(second); // as pasting an occurrence adds it
+            app.Active.Paste(new ItemSelection(new object[] { first, second }), app.Mailbox.Calendar);
+            app.Mailbox.Calendar.List.Add(first.Copy());
+            app.Mailbox.Calendar.List.Add(second); // as pasting an occurrence adds it
 
             Assert.Equal(new[] { "Added First", "Added Second", "Copy of First", "Modified Second" }, events);
         }

@@ -22,8 +22,7 @@ namespace QuabeLio.Tests
 
         private string Outlook(string arguments, params string[] commands)
         {
-            var outlook = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Outlook.exe");
-            var info = new ProcessStartInfo("xvfb-run", "-a mono " + outlook + " " + arguments)
+            var info = new ProcessStartInfo("xvfb-run", "-a mono " + StandIns.Bin("Outlook.exe") + " " + arguments)
                 { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
             info.EnvironmentVariables["HOME"] = home;
             info.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(home, "config");
